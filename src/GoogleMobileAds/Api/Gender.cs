@@ -1,0 +1,10 @@
+namespace GoogleMobileAds.Api
+{
+    // Gender provided for ad targeting.
+    public enum Gender
+    {
+        Unknown,
+        Male,
+        Female
+    }
+}

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Keeps spawned copies per prefab, keyed by the prefab's instance ID. Any inactive copy counts as
+/// free.
+/// </summary>
+public class ObjectPool : MonoBehaviour
+{
+	private static ObjectPool _instance;
+
+	private Dictionary<int, List<GameObject>> pooledGameObjects = new Dictionary<int, List<GameObject>>();
+
+	public static ObjectPool instance
+	{
+		get
+		{
+			// Uses a pool already in the scene first, and creates one only if none exists.
+			if (_instance == null)
+			{
+				_instance = UnityEngine.Object.FindObjectOfType<ObjectPool>();
+				if (_instance == null)
+				{
+					_instance = new GameObject("ObjectPool").AddComponent<ObjectPool>();
+				}
+			}
+			return _instance;
+		}
+	}
+
+	public GameObject GetGameObject(GameObject prefab, Vector2 position, Quaternion rotation)
+	{
+		int instanceID = prefab.GetInstanceID();
+		if (!pooledGameObjects.ContainsKey(instanceID))
+		{
+			pooledGameObjects.Add(instanceID, new List<GameObject>());
+		}
+		List<GameObject> list = pooledGameObjects[instanceID];
+		GameObject gameObject = null;
+		for (int i = 0; i < list.Count; i++)
+		{
+			gameObject = list[i];
+			// Reuses the first inactive copy. The list grows only when every copy is in use.
+			if (!gameObject.activeInHierarchy)
+			{
+				gameObject.transform.position = position;
+				gameObject.transform.rotation = rotation;
+				gameObject.SetActive(value: true);
+				return gameObject;
+			}
+		}
+		gameObject = UnityEngine.Object.Instantiate(prefab, position, rotation);
+		gameObject.transform.SetParent(base.transform);
+		list.Add(gameObject);
+		return gameObject;
+	}
+
+	public void ReleaseGameObject(GameObject go)
+	{
+		// Releasing only deactivates the object, so it stays in its list for reuse.
+		go.SetActive(value: false);
+	}
+
+	public void ResetGameObject()
+	{
+		foreach (KeyValuePair<int, List<GameObject>> pooledGameObject in pooledGameObjects)
+		{
+			foreach (GameObject item in pooledGameObject.Value)
+			{
+				UnityEngine.Object.Destroy(item);
+			}
+		}
+		// After a reset the next request instantiates fresh copies.
+		pooledGameObjects.Clear();
+	}
+}
