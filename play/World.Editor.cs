@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Play
+{
+    // the map editor
+    public partial class World
+    {
+        void BuildEditor()
+        {
+        }
+
+        void LinkEditor()
+        {
+        }
+    }
+}
