@@ -1,0 +1,220 @@
+// Part of the small DOTween replacement written for this project: DOTween.Sequence(), the tween
+// shortcuts on Transform (DOMove, DOLocalMove, DOLocalMoveX, DOScale, DORotate, DOPath) and the
+// settings (SetEase, SetLoops, SetDelay, OnUpdate, OnComplete, Kill, Append, Join).
+// A tween takes its start values when it first runs, after its delay, as DOTween does.
+using System;
+using DG.Tweening.Core;
+using DG.Tweening.Plugins.Core.PathCore;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    public static class DOTween
+    {
+        public static Sequence Sequence()
+        {
+            Sequence s = new Sequence();
+            TweenManager.Add(s);
+            return s;
+        }
+    }
+
+    public static class ShortcutExtensions
+    {
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        {
+            float[] from = null;
+            float[] to = Parts(endValue);
+            return Make(target, duration,
+                () => from = Parts(target.position),
+                f => target.position = Vec(Mix(from, to, f), snapping));
+        }
+
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        {
+            float[] from = null;
+            float[] to = Parts(endValue);
+            return Make(target, duration,
+                () => from = Parts(target.localPosition),
+                f => target.localPosition = Vec(Mix(from, to, f), snapping));
+        }
+
+        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
+        {
+            float from = 0f;
+            return Make(target, duration,
+                () => from = target.localPosition.x,
+                f =>
+                {
+                    Vector3 p = target.localPosition;
+                    float x = from + (endValue - from) * f;
+                    target.localPosition = new Vector3(snapping ? (float)Math.Round(x) : x, p.y, p.z);
+                });
+        }
+
+        public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
+        {
+            float[] from = null;
+            float[] to = Parts(endValue);
+            return Make(target, duration,
+                () => from = Parts(target.localScale),
+                f => target.localScale = Vec(Mix(from, to, f), false));
+        }
+
+        public static Tweener DOScale(this Transform target, float endValue, float duration)
+        {
+            return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
+        }
+
+        /// <summary>
+        /// Turns the world rotation from its Euler angles to the given ones. Fast takes the
+        /// shortest way; FastBeyond360 turns the whole way, so (0, 0, 360) is a full spin.
+        /// </summary>
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        {
+            float[] from = null;
+            float[] to = null;
+            return Make(target, duration,
+                () =>
+                {
+                    from = Parts(target.eulerAngles);
+                    to = Parts(endValue);
+                    if (mode == RotateMode.Fast)
+                    {
+                        for (int k = 0; k < 3; k++)
+                        {
+                            float delta = (to[k] - from[k]) % 360f;
+                            if (delta > 180f) delta -= 360f;
+                            if (delta < -180f) delta += 360f;
+                            to[k] = from[k] + delta;
+                        }
+                    }
+                },
+                f =>
+                {
+                    float[] e = Mix(from, to, f);
+                    target.rotation = Quaternion.Euler(e[0], e[1], e[2]);
+                });
+        }
+
+        /// <summary>Moves the world position from where it is through the waypoints, at constant speed.</summary>
+        public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear)
+        {
+            TweenPath walk = null;
+            return Make(target, duration,
+                () =>
+                {
+                    float[][] points = new float[path.Length + 1][];
+                    points[0] = Parts(target.position);
+                    for (int i = 0; i < path.Length; i++)
+                    {
+                        points[i + 1] = Parts(path[i]);
+                    }
+                    walk = new TweenPath(points, pathType);
+                },
+                f => target.position = Vec(walk.PointAt(f), false));
+        }
+
+        private static Tweener Make(Transform target, float duration, Action startup, Action<float> setter)
+        {
+            Tweener t = new Tweener(target, duration, startup, setter);
+            TweenManager.Add(t);
+            return t;
+        }
+
+        private static float[] Parts(Vector3 v)
+        {
+            return new float[] { v.x, v.y, v.z };
+        }
+
+        private static float[] Mix(float[] a, float[] b, float f)
+        {
+            return new float[] { a[0] + (b[0] - a[0]) * f, a[1] + (b[1] - a[1]) * f, a[2] + (b[2] - a[2]) * f };
+        }
+
+        private static Vector3 Vec(float[] p, bool snapping)
+        {
+            if (snapping)
+            {
+                return new Vector3((float)Math.Round(p[0]), (float)Math.Round(p[1]), (float)Math.Round(p[2]));
+            }
+            return new Vector3(p[0], p[1], p[2]);
+        }
+    }
+
+    public static class TweenSettingsExtensions
+    {
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween
+        {
+            if (t != null) t.ease = ease;
+            return t;
+        }
+
+        /// <summary>Loops the tween; -1 loops forever.</summary>
+        public static T SetLoops<T>(this T t, int loops) where T : Tween
+        {
+            if (t != null) t.loops = loops < 0 ? -1 : Math.Max(loops, 1);
+            return t;
+        }
+
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
+        {
+            if (t != null)
+            {
+                t.SetLoops(loops);
+                t.loopType = loopType;
+            }
+            return t;
+        }
+
+        public static T SetDelay<T>(this T t, float delay) where T : Tween
+        {
+            if (t != null && !t.started) t.delay = Math.Max(delay, 0f);
+            return t;
+        }
+
+        /// <summary>
+        /// Adds a callback run after every update. Callbacks add up: a second OnUpdate runs after
+        /// the first (as the game scripts expect).
+        /// </summary>
+        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (t != null) t.onUpdate += action;
+            return t;
+        }
+
+        /// <summary>Sets the callback run once when the tween ends (not when it is killed).</summary>
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (t != null) t.onComplete = action;
+            return t;
+        }
+
+        /// <summary>Adds a tween after everything already in the sequence.</summary>
+        public static Sequence Append(this Sequence s, Tween t)
+        {
+            if (s != null && s.active && !s.started) s.Add(t, s.End);
+            return s;
+        }
+
+        /// <summary>Adds a tween starting together with the last one added.</summary>
+        public static Sequence Join(this Sequence s, Tween t)
+        {
+            if (s != null && s.active && !s.started) s.Add(t, s.LastStart);
+            return s;
+        }
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>
+        /// Stops the tween (with complete: jumps to its end and runs OnComplete first). Harmless on
+        /// a null, finished or killed tween.
+        /// </summary>
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t == null) return;
+            t.KillInternal(complete);
+        }
+    }
+}
