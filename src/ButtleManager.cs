@@ -305,7 +305,7 @@ public class ButtleManager : MonoBehaviour {
 
 			// Only tower and castle types add to max HP; every active building, warp included,
 			// adds to current HP in setHPs.
-			if (t.gameObject.activeSelf && (t.gameObject.GetComponent<TowerManager>().tower_type == GameManager.TowerType.tower || t.gameObject.GetComponent<TowerManager>().tower_type == GameManager.TowerType.castle))
+			if (t.gameObject.activeSelf && (t.gameObject.GetComponent<TowerManager>().tower_type == GameManager.TowerType.normal || t.gameObject.GetComponent<TowerManager>().tower_type == GameManager.TowerType.castle))
 			{
                 recaver_tower_list.Add(t.GetComponent<TowerManager>());
 			}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GuildLine;
 
 public class TapManager : MonoBehaviour
 {

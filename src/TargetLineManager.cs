@@ -1,5 +1,4 @@
 using UnityEngine;
-using GuildLine;
 
 /// <summary>
 /// Placement marker; i counts overlapping map chips whose type code is 1, and any such overlap

@@ -76,7 +76,7 @@ public class TowerManager : OwnerDatas {
     /// <summary>
     /// タワータイプ
     /// </summary>
-    public GameManager.TowerType tower_type = GameManager.TowerType.base_camp;
+    public GameManager.TowerType tower_type = GameManager.TowerType.normal;
     /// <summary>
     /// バトルマネージャー
     /// </summary>
@@ -165,7 +165,7 @@ public class TowerManager : OwnerDatas {
         if (this.tower_type == GameManager.TowerType.summon || this.tower_type == GameManager.TowerType.castle) {
             this.aim_circle = battle_manager.createAimCircle(this.gameObject);
         }
-        if (this.tower_type == GameManager.TowerType.base_camp || this.tower_type == GameManager.TowerType.castle) {
+        if (this.tower_type == GameManager.TowerType.normal || this.tower_type == GameManager.TowerType.castle) {
             StartCoroutine("updateTime");
         }
     }
@@ -242,7 +242,7 @@ public class TowerManager : OwnerDatas {
     /// <param name="owner">Owner.</param>
     public void changeOwner(Owner next_owner) {
         // ポップタワーの場合には総量を変更
-        if (this.tower_type == GameManager.TowerType.base_camp || this.tower_type == GameManager.TowerType.castle) {
+        if (this.tower_type == GameManager.TowerType.normal || this.tower_type == GameManager.TowerType.castle) {
             // Only base camps and castles count toward each owner's HP cap, so ownership changes
             // move max_hp from the old owner's cap to the new one's.
             battle_manager.max_hps[owner] -= max_hp;
@@ -486,7 +486,7 @@ public class TowerManager : OwnerDatas {
         if (this.is_attacked == false) {
             this.battle_hps.Clear();
             this.battle_hps.Add (enemy_owner, enemy_hp);
-            if (this.enemy_characters.ContainsKey(owner)) {
+            if (!this.enemy_characters.ContainsKey(owner)) {
                 this.enemy_characters.Add(owner, new List<CharacterManager>());
             }
             this.enemy_characters[owner] = this.characters;
@@ -558,10 +558,10 @@ public class TowerManager : OwnerDatas {
         is_capture = false;
         is_chapture_animation = false;
         float total_hp = 0;
-        var defeat_owner = GameManager.Owner.none;
-        capturing_owner = GameManager.Owner.none;
+        var defeat_owner = OwnerDatas.Owner.none;
+        capturing_owner = OwnerDatas.Owner.none;
 		bool is_cpature_owner = false;
-		List<GameManager.Owner> remove_owner = new List<GameManager.Owner>();
+		List<OwnerDatas.Owner> remove_owner = new List<OwnerDatas.Owner>();
 
         this.hp_text.gameObject.SetActive(false);        
 
@@ -597,7 +597,7 @@ public class TowerManager : OwnerDatas {
                     // オーナーであり、占領中ではないが、アタック中につきまだbattle_hpsに残ってる場合は占領中にする
                     if (battleHp.Key == this.owner) {
                         if (battleHp.Value <= 0) {
-                            if (capturing_owner == this.owner || capturing_owner == GameManager.Owner.none) {
+                            if (capturing_owner == this.owner || capturing_owner == OwnerDatas.Owner.none) {
                                 this.hp = this.max_hp;
                             }
                             this.is_capture = true;
@@ -632,7 +632,7 @@ public class TowerManager : OwnerDatas {
                         // hp = 攻撃軍rate * 経過時間 * 攻撃軍rate * タワーhp * 範囲攻撃倍率
                         hp -= battleHp.Value / total_hp * Time.deltaTime * total_hp * 0.15f;
                         defeat_owner = battleHp.Key;
-                        if (capturing_owner == GameManager.Owner.none) {
+                        if (capturing_owner == OwnerDatas.Owner.none) {
                             capturing_owner = defeat_owner;
                         }
                         
@@ -662,7 +662,7 @@ public class TowerManager : OwnerDatas {
 						remove_owner.Clear ();
 					}
                     
-                    if (this.owner != GameManager.Owner.none) {
+                    if (this.owner != OwnerDatas.Owner.none) {
                         // 攻撃側
                         this.damage_bar.setGaugeBattleEnemyTower(hp, max_hp, owner);
                         // An owned tower whose gauge is used up turns neutral first; a further
@@ -670,7 +670,7 @@ public class TowerManager : OwnerDatas {
                         if (hp <= 0) {
                             hp =max_hp;
                             capturing_owner = defeat_owner;
-                            changeOwner (GameManager.Owner.none);
+                            changeOwner (OwnerDatas.Owner.none);
                         }
                     } else {
                         if (this.capturing_owner != defeat_owner) {
@@ -880,7 +880,7 @@ public class TowerManager : OwnerDatas {
                         battle_manager.attackMonsterEffect(monster.transform.position, owner);
                         // Damage only lands on a target that is still active and moving when the
                         // lunge reaches it.
-                        if (c != null && c.gameObject.activeSelf && c.state == GameManager.CharacterState.move) {
+                        if (c != null && c.gameObject.activeSelf && c.state == 1) {
                             // 攻撃時のSEはここで鳴らしている
                             c.decHP(2);
                             c.damageCharacter();
@@ -909,7 +909,7 @@ public class TowerManager : OwnerDatas {
             tween = target_effect.transform.DOMove(new_pos, Time.deltaTime).SetEase(Ease.Linear).SetDelay(0.3f).OnComplete(() => {
 
                 //neutralの状態で攻撃を続けて間違えて相手のタワーの色に変わっても、血の量が同じでちゃんとそのまま消える。↑のタイミングの問題だった。
-                if (c.gameObject.activeSelf && c.state == GameManager.CharacterState.move) {
+                if (c.gameObject.activeSelf && c.state == 1) {
                     // 攻撃時のSEはここで鳴らしている
                     c.decHP(1);
                     c.damageCharacter();
