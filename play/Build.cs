@@ -63,6 +63,19 @@ namespace Play
             return s;
         }
 
+        /// <summary>
+        /// Blank placeholder art: a w x h pixel texture, pivot at the centre, 100 pixels to a unit
+        /// (so bounds are w/100 x h/100 and pivot is (w/2, h/2) in pixels).
+        /// </summary>
+        public static Sprite BlankSprite(string name, int w, int h)
+        {
+            var tex = new Texture2D(w, h);
+            tex.name = name;
+            var s = Sprite.Create(tex, new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f), 100f);
+            s.name = name;
+            return s;
+        }
+
         public static T Add<T>(GameObject go) where T : Component
         {
             return go.AddComponent<T>();

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using Play;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Starts the game as the start does (World.Create, then a Shell) with its own save folder,
+    /// and runs typed commands, collecting everything printed.
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly StringWriter Output = new StringWriter();
+        protected readonly string SaveDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        protected World World;
+        protected Shell Shell;
+
+        protected GameTest()
+        {
+            Directory.CreateDirectory(SaveDir);
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", SaveDir);
+            Environment.SetEnvironmentVariable("LANG", "en_US.UTF-8");
+            EngineLoop.Log = line => Output.WriteLine(line);
+        }
+
+        /// <summary>A launch of the game: the scene is built anew and its first frame runs.</summary>
+        protected void Launch()
+        {
+            World = World.Create();
+            Shell = new Shell(World, Output);
+        }
+
+        /// <summary>Runs the commands and returns what they printed.</summary>
+        protected string Run(params string[] commands)
+        {
+            int start = Output.GetStringBuilder().Length;
+            foreach (var c in commands) Shell.Execute(c);
+            return Output.ToString().Substring(start);
+        }
+
+        /// <summary>Progress as if played: set by the test, saved by the game, then a new launch.</summary>
+        protected void LaunchWithProgress(int clearStage, int coin = 1)
+        {
+            Launch();
+            GameData.clear_stage = clearStage;
+            GameData.coin = coin;
+            World.GameManager.saveData();
+            Launch();
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+            try { Directory.Delete(SaveDir, true); } catch (IOException) { }
+        }
+    }
+}
