@@ -47,7 +47,10 @@ namespace UnityEngine
         {
             bool eff = !m_destroyed && m_enabled && m_gameObject.activeInHierarchy;
             if (eff && !m_effective) m_serial = ++s_serial;
+            bool ended = !eff && m_effective;
             m_effective = eff;
+            // A collider that is switched off ends its contacts now; switched on again, it enters anew.
+            if (ended) Physics2D.Remove(this);
         }
 
         internal bool Usable => !m_destroyed && m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
@@ -216,7 +219,7 @@ namespace UnityEngine
             foreach (var (a, b) in entered) { Send(a, b, "OnTriggerEnter2D"); Send(b, a, "OnTriggerEnter2D"); }
         }
 
-        /// <summary>A collider being destroyed: its pairs end now, while both sides still exist.</summary>
+        /// <summary>A collider being destroyed or switched off: its pairs end now, while both sides still exist.</summary>
         internal static void Remove(Collider2D c)
         {
             var gone = new List<(Collider2D, Collider2D)>();
