@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Play;
 using UnityEngine;
@@ -42,14 +43,24 @@ namespace Tests
             return Output.ToString().Substring(start);
         }
 
-        /// <summary>Progress as if played: set by the test, saved by the game, then a new launch.</summary>
-        protected void LaunchWithProgress(int clearStage, int coin = 1)
+        /// <summary>Progress as if played: set by the test (more: anything else, after the first launch), saved by the game, then a new launch.</summary>
+        protected void LaunchWithProgress(int clearStage, int coin = 1, Action more = null)
         {
             Launch();
             GameData.clear_stage = clearStage;
             GameData.coin = coin;
+            more?.Invoke();
             World.GameManager.saveData();
             Launch();
+        }
+
+        /// <summary>Stars won on a stage (0 is stage 1), as the result window keeps them; the stages before it get entries too, as the stage list makes them.</summary>
+        protected static void Stars(int stage, bool easy, bool normal, bool hard)
+        {
+            for (int i = 0; i <= stage; i++)
+                if (!GameData.stage_state.ContainsKey(i))
+                    GameData.stage_state[i] = new Dictionary<string, bool> { { "Easy", false }, { "Normal", false }, { "Hard", false } };
+            GameData.stage_state[stage] = new Dictionary<string, bool> { { "Easy", easy }, { "Normal", normal }, { "Hard", hard } };
         }
 
         public void Dispose()
