@@ -16,9 +16,9 @@ public class ShareManager : MonoBehaviour {
 			// local message.
 			var text = string.Empty;
 			if (GameData.old_game_mode == GameManager.GameMode.test_play || GameData.old_game_mode == GameManager.GameMode.map_editor) {
-				text = TextData.text_data [TextData.TextType.share_text_new_stage] [TextData.language] + "\r\n stage_id[" + GameData.share_id.ToString () + "]\r\n";
+				text = TextData.text_data [TextData.TextType.share_text_new_stage] [TextData.language] + "\r\n stage_id[" + GameData.play_stage_id.ToString () + "]\r\n";
 			}else if(GameData.old_game_mode == GameManager.GameMode.everyone_map){
-				text = TextData.text_data [TextData.TextType.share_text_everyone] [TextData.language] + "\r\n stage_id[" + GameData.share_id.ToString () + "]\r\n";
+				text = TextData.text_data [TextData.TextType.share_text_everyone] [TextData.language] + "\r\n stage_id[" + GameData.play_stage_id.ToString () + "]\r\n";
 			}else{
 				text = TextData.text_data [TextData.TextType.share_text_local] [TextData.language] + "\r\n";
 			}

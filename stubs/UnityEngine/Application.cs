@@ -31,7 +31,8 @@ namespace UnityEngine
             }
         }
 
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>The stand-in's one network: none while GoogleMobileAds.Api.AdNetwork.offline is set.</summary>
+        public static NetworkReachability internetReachability => GoogleMobileAds.Api.AdNetwork.offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
         public static void OpenURL(string url) => EngineLoop.Log("[url] " + url);
     }

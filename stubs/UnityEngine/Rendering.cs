@@ -59,6 +59,7 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
             m_pixels = new Color[width * height];
+            Array.Fill(m_pixels, new Color(205f / 255f, 205f / 255f, 205f / 255f, 205f / 255f));   // Unity's new texture: grey 205
         }
 
         /// <summary>Outside coordinates wrap around (Unity's default Repeat mode).</summary>
