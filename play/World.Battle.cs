@@ -97,6 +97,8 @@ namespace Play
 
             var retireButton = Build.Button("RetireButton", ui, "||", bm.onRetireWindow);
             retireButton.transform.localPosition = new Vector3(270f, 440f, 0f);
+            var shareButton = Build.Button("BattleShare", ui, "Share", Share.OnShareWithScreenShot);
+            shareButton.transform.localPosition = new Vector3(180f, 440f, 0f);
 
             // the share percentage shown over the target while swiping; child 0 marks 100 %
             var perArea = Build.UI("SendPerArea", ui);
