@@ -127,6 +127,7 @@ namespace Play
             startEffect.Lightning = Build.Image("Lightning", BattleStartBanner).gameObject;
             startEffect.don_se = BattleClip("don");
             startEffect.thander_se = BattleClip("thunder");
+            startEffect.game_manager = GameManager;
             BattleStartBanner.AddComponent<EndAnimation>();
 
             Tutorial = BuildBattleTutorial();
