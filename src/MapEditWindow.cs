@@ -399,6 +399,7 @@ public class MapEditWindow : MonoBehaviour
         GameData.share_json = this.map_manager.CreateJsonData();	//フォーマット化したマップデータを保存
         this.map_manager.saveMapToTemporary(GameData.share_json);		//一時保存
         GameData.game_mode = GameManager.GameMode.test_play;
+        GameData.is_test_play_clear = false;
 
         fade.gameObject.SetActive(true);
         fade.changeScene(this.map_manager.gameObject, game_main_object);

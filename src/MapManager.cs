@@ -109,7 +109,7 @@ public class MapManager : MonoBehaviour {
             {
 				createTempMap();
 				is_change_map = false;
-                if (GameData.is_share_test_play)
+                if (GameData.is_share_test_play && GameData.is_test_play_clear)
                 {
                     map_edit_window.onMapNameWindow();
                 }

@@ -54,6 +54,18 @@ namespace Tests
             Launch();
         }
 
+        /// <summary>
+        /// The map editor on a new map, reached as the scripts route it: 10 cleared stages, the
+        /// title's editor button, the policy agreed (a user is registered online), "new map".
+        /// Random is seeded after the launch.
+        /// </summary>
+        protected void OpenEditor(int seed = 5)
+        {
+            LaunchWithProgress(10);
+            UnityEngine.Random.InitState(seed);
+            Run("press MapEditorButton", "wait 3", "press AgreePolicy", "wait 3", "press NewMapButton", "wait 3");
+        }
+
         /// <summary>Stars won on a stage (0 is stage 1), as the result window keeps them; the stages before it get entries too, as the stage list makes them.</summary>
         protected static void Stars(int stage, bool easy, bool normal, bool hard)
         {

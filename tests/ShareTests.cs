@@ -26,10 +26,8 @@ namespace Tests
         /// </summary>
         long UploadMap()
         {
-            LaunchWithProgress(10);
-            Random.InitState(5);
-            Run("press MapEditorButton", "wait 3", "press AgreePolicy", "wait 3", "press NewMapButton", "wait 3",
-                "press TabBuildings", "press 1", "tap 8_3", "wait 1", "press 1", "tap 8_17", "wait 1",
+            OpenEditor();
+            Run("press TabBuildings", "press 1", "tap 8_3", "wait 1", "press 1", "tap 8_17", "wait 1",
                 "press TabPower", "tap 8_3", "wait 1", "press OwnerPlayer", "slide LimitSlider 30", "slide InitSlider 20", "press PowerOK", "wait 1",
                 "tap 8_17", "wait 1", "press OwnerEnemy1", "slide LimitSlider 10", "slide InitSlider 3", "press PowerOK", "wait 1",
                 "press TabFile", "press 2", "wait 1", "press TestPlayYes", "wait 6",
