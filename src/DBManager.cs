@@ -34,6 +34,7 @@ public class DBManager : MonoBehaviour
     public EveryOneMapManager every_map;
     private int limit_max_sort; 
     private string index_name_sort;
+    private bool user_only_sort;
     private long save_stage_id;
     private long save_user_id_count;
     private string unique_id;
@@ -189,6 +190,7 @@ public class DBManager : MonoBehaviour
 
         limit_max_sort = limit_max;
         index_name_sort = index_name;
+        user_only_sort = user_only;
 
         
         QueryRequest request = new QueryRequest {
@@ -431,7 +433,7 @@ public class DBManager : MonoBehaviour
     }
 
     public void RetryLoadMapBySort(){
-        loadMapBySort(limit_max_sort,index_name_sort);
+        loadMapBySort(limit_max_sort,index_name_sort,user_only_sort);
     }
 
     public void RetrySendGood(){

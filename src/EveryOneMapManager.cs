@@ -256,7 +256,7 @@ public class EveryOneMapManager : MonoBehaviour {
         // (two pages) are requested in the background so the next page is ready.
         if ( page <= loaded_page ) {
             is_chace = true;
-            if ( page == loaded_page ) {
+            if ( page == loaded_page && db_manager.getLastEvaluatedKeyCount() > 0 ) {
                 if ( is_search == false ) {
                     db_manager.loadMapBySort(8, sort_type, is_mine);
                 }
@@ -279,10 +279,8 @@ public class EveryOneMapManager : MonoBehaviour {
         while ( true ) {
             if ( GameData.server_save_state == GameManager.ServerStatus.load_map || is_chace == true ) {
                 if ( last_page == 0 ) {
-                    // No LastEvaluatedKey means the query has no more results, so the current page
-                    // is the last one.
                     if ( db_manager.getLastEvaluatedKeyCount() <= 0 ) {
-                        last_page = this.page;
+                        last_page = Mathf.Max(1, Mathf.CeilToInt(map_datas.Count / (float)max_map_num));
                     }
                 }
 
@@ -428,7 +426,7 @@ public class EveryOneMapManager : MonoBehaviour {
     }
 
     public void searchStage( string id ) {
-        if ( GameData.server_save_state != GameManager.ServerStatus.none ) {
+        if ( GameData.server_save_state != GameManager.ServerStatus.none && GameData.server_save_state != GameManager.ServerStatus.load_map ) {
             return;
         }
 

@@ -120,10 +120,20 @@ namespace Amazon.DynamoDBv2.DataModel
 {
     public static class DynamoDBContextCallbackExtensions
     {
+        // The package keeps the item layout it made when the table's description could not be read
+        // (no range key: every later call fails); the Unity build kept nothing after a failure. So
+        // after a failed call the context's layouts go, and the next call reads the table again.
+        private static void ForgetLayouts(DynamoDBContext context)
+        {
+            var cache = typeof(DynamoDBContext).GetProperty("StorageConfigCache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            cache.SetValue(context, Activator.CreateInstance(cache.PropertyType, context));
+        }
+
         public static void SaveAsync<T>(this DynamoDBContext context, T value, AmazonDynamoDBCallback callback)
         {
             BackgroundCall.Run(() => context.SaveAsync<T>(value), (task, error) =>
             {
+                if (error != null) ForgetLayouts(context);
                 if (callback != null)
                 {
                     callback(new AmazonDynamoDBResult(error));
@@ -135,6 +145,7 @@ namespace Amazon.DynamoDBv2.DataModel
         {
             BackgroundCall.Run(() => context.LoadAsync<T>(hashKey), (task, error) =>
             {
+                if (error != null) ForgetLayouts(context);
                 if (callback != null)
                 {
                     callback(new AmazonDynamoDBResult<T>(error == null ? task.Result : default(T), error));
@@ -146,6 +157,7 @@ namespace Amazon.DynamoDBv2.DataModel
         {
             BackgroundCall.Run(() => context.LoadAsync<T>(hashKey, rangeKey), (task, error) =>
             {
+                if (error != null) ForgetLayouts(context);
                 if (callback != null)
                 {
                     callback(new AmazonDynamoDBResult<T>(error == null ? task.Result : default(T), error));
