@@ -8,17 +8,12 @@ namespace Play
     public static class Build
     {
         /// <summary>A new object under parent (null: a root), active unless told otherwise.</summary>
-        public static GameObject Obj(string name, Transform parent, bool active = true)
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent, false);
-            go.SetActive(active);
-            return go;
-        }
-
         public static GameObject Obj(string name, GameObject parent, bool active = true)
         {
-            return Obj(name, parent == null ? null : parent.transform, active);
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent.transform, false);
+            go.SetActive(active);
+            return go;
         }
 
         /// <summary>A UI object with a RectTransform.</summary>
@@ -29,10 +24,37 @@ namespace Play
             return go;
         }
 
+        /// <summary>A screen canvas: 640 x 960 UI pixels at 1/100 world unit each, as the scenes' camera canvases.</summary>
+        public static GameObject ScreenCanvas(string name, GameObject parent)
+        {
+            var c = UI(name, parent);
+            c.AddComponent<Canvas>();
+            c.GetComponent<RectTransform>().sizeDelta = new Vector2(640, 960);
+            c.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+            return c;
+        }
+
+        /// <summary>A hidden window with an Image, 560 x 400.</summary>
+        public static GameObject Window(string name, GameObject parent)
+        {
+            var w = UI(name, parent, false);
+            w.AddComponent<Image>();
+            w.GetComponent<RectTransform>().sizeDelta = new Vector2(560, 400);
+            return w;
+        }
+
         public static Text Text(string name, GameObject parent, string text = "")
         {
             var t = UI(name, parent).AddComponent<Text>();
             t.text = text;
+            return t;
+        }
+
+        /// <summary>A text whose string comes from TextData, as the scenes' LocalizeText did.</summary>
+        public static Text LocText(string name, GameObject parent, TextData.TextType type)
+        {
+            var t = Text(name, parent);
+            t.gameObject.AddComponent<LocalizeText>().text_type = type;
             return t;
         }
 
@@ -54,6 +76,30 @@ namespace Play
             return b;
         }
 
+        /// <summary>A button whose label comes from TextData.</summary>
+        public static Button LocButton(string name, GameObject parent, TextData.TextType type, UnityAction onClick)
+        {
+            var b = Button(name, parent, "", onClick);
+            b.transform.Find("Text").gameObject.AddComponent<LocalizeText>().text_type = type;
+            return b;
+        }
+
+        /// <summary>The button also closes the window (CloseButton).</summary>
+        public static void CloseOn(Button b, GameObject window)
+        {
+            var c = b.gameObject.AddComponent<CloseButton>();
+            c.CloseWindow = window;
+            b.onClick.AddListener(c.OnButton);
+        }
+
+        /// <summary>The button also opens the window (OpenButton).</summary>
+        public static void OpenOn(Button b, GameObject window)
+        {
+            var o = b.gameObject.AddComponent<OpenButton>();
+            o.OpenObject = window;
+            b.onClick.AddListener(o.onButton);
+        }
+
         public static Slider Slider(string name, GameObject parent, float min, float max, float value)
         {
             var s = UI(name, parent).AddComponent<Slider>();
@@ -63,22 +109,51 @@ namespace Play
             return s;
         }
 
+        public static InputField InputField(string name, GameObject parent)
+        {
+            var go = UI(name, parent);
+            go.AddComponent<Image>();
+            var text = Text("Text", go);
+            var input = go.AddComponent<InputField>();
+            input.textComponent = text;
+            return input;
+        }
+
         /// <summary>
-        /// Blank placeholder art: a w x h pixel texture, pivot at the centre, 100 pixels to a unit
-        /// (so bounds are w/100 x h/100 and pivot is (w/2, h/2) in pixels).
+        /// A loading cover (LoadingManager) that locks the given canvas group; its "Black" child
+        /// starts hidden.
         /// </summary>
-        public static Sprite BlankSprite(string name, int w, int h)
+        public static GameObject Loading(string name, GameObject parent, CanvasGroup locked)
+        {
+            var loading = UI(name, parent, false);
+            var black = Image("Black", loading).gameObject;
+            black.SetActive(false);
+            var lm = loading.AddComponent<LoadingManager>();
+            lm.canvas = new CanvasGroup[] { locked };
+            lm.black = black;
+            return loading;
+        }
+
+        /// <summary>
+        /// Blank placeholder art: a w x h pixel texture, 100 pixels to a unit (so bounds are
+        /// w/100 x h/100), pivot (px, py) in pixels, the centre by default.
+        /// </summary>
+        public static Sprite BlankSprite(string name, int w, int h, float px = -1f, float py = -1f)
         {
             var tex = new Texture2D(w, h);
             tex.name = name;
-            var s = Sprite.Create(tex, new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f), 100f);
+            var pivot = new Vector2(px < 0 ? 0.5f : px / w, py < 0 ? 0.5f : py / h);
+            var s = Sprite.Create(tex, new Rect(0, 0, w, h), pivot, 100f);
             s.name = name;
             return s;
         }
 
-        public static T Add<T>(GameObject go) where T : Component
+        /// <summary>A blank clip; the music and sound printers show its name.</summary>
+        public static AudioClip Clip(string name)
         {
-            return go.AddComponent<T>();
+            var c = AudioClip.Create(name, 1, 1, 44100, false);
+            c.name = name;
+            return c;
         }
     }
 }

@@ -9,30 +9,16 @@ namespace Play
     /// <summary>
     /// The start: builds the scene, runs the frame loop at 30 frames a second in real time and
     /// executes the commands read from standard input between frames. Ends on "quit" or at the
-    /// end of the input.
+    /// end of the input. Events print to standard output (EngineLoop.Log).
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
-            Action<string> log = line => Console.Out.WriteLine(line);
-            EngineLoop.Log = log;
-
-            World world;
-            try
-            {
-                world = World.Create();
-            }
-            catch (Exception e)
-            {
-                Console.Out.WriteLine("[error] " + e);
-                return 1;
-            }
-            EngineLoop.Log = log;
             Shell shell;
             try
             {
-                shell = new Shell(world, Console.Out);
+                shell = new Shell(World.Create(), Console.Out);
             }
             catch (Exception e)
             {
@@ -60,7 +46,9 @@ namespace Play
             double next = clock.Elapsed.TotalMilliseconds;
             while (!shell.Quit)
             {
-                if (lines.TryTake(out var line))
+                // a command, or none if the next frame is due first
+                double wait = next - clock.Elapsed.TotalMilliseconds;
+                if (lines.TryTake(out var line, wait > 0 ? (int)Math.Max(1, wait) : 0))
                 {
                     try { shell.Execute(line); }
                     catch (Exception e) { Console.Out.WriteLine("[error] " + e); }
@@ -68,25 +56,12 @@ namespace Play
                     continue;
                 }
                 if (lines.IsCompleted) break;
-
-                double now = clock.Elapsed.TotalMilliseconds;
-                if (now < next)
-                {
-                    // wait for the next frame, or for a command if one comes first
-                    if (lines.TryTake(out line, (int)Math.Max(1, next - now)))
-                    {
-                        try { shell.Execute(line); }
-                        catch (Exception e) { Console.Out.WriteLine("[error] " + e); }
-                        next = clock.Elapsed.TotalMilliseconds + frameMs;
-                    }
-                    continue;
-                }
+                if (clock.Elapsed.TotalMilliseconds < next) continue;
                 try { EngineLoop.Frame(); }
                 catch (Exception e) { Console.Out.WriteLine("[error] " + e); }
                 next += frameMs;
                 if (clock.Elapsed.TotalMilliseconds - next > 10 * frameMs) next = clock.Elapsed.TotalMilliseconds;
             }
-            Console.Out.Flush();
             return 0;
         }
     }

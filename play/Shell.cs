@@ -29,14 +29,13 @@ namespace Play
             this.world = world;
             this.output = output;
             // The game starts: Start runs before the first command looks at the screen.
-            if (EngineLoop.frameCount == 0) EngineLoop.Frame();
+            EngineLoop.Frame();
         }
 
         public void Execute(string line)
         {
-            if (line == null) return;
             line = line.Trim();
-            if (line.Length == 0 || line.StartsWith("#")) return;
+            if (line.Length == 0) return;
             string cmd = line, rest = "";
             int sp = line.IndexOf(' ');
             if (sp > 0) { cmd = line.Substring(0, sp); rest = line.Substring(sp + 1).Trim(); }
@@ -77,10 +76,8 @@ namespace Play
         /// <summary>The screen roots, in the order they are printed.</summary>
         IEnumerable<GameObject> Roots()
         {
-            var seen = new HashSet<GameObject>();
-            foreach (var g in new[] { world.Title, world.StageSelect, world.StageDetail, world.GameMain,
-                                      world.EveryOneMap, world.MapEditor, world.Canvas })
-                if (g != null && seen.Add(g)) yield return g;
+            return new[] { world.Title, world.StageSelect, world.StageDetail, world.GameMain,
+                           world.EveryOneMap, world.MapEditor, world.Canvas };
         }
 
         /// <summary>A UI object whose centre, in pixels from its canvas's centre (rotation ignored), lies outside the 640 x 960 screen (a page slid away).</summary>
@@ -167,7 +164,7 @@ namespace Play
             {
                 var img = c.GetComponent<Image>();
                 if (img == null || !c.gameObject.activeSelf) continue;
-                parts.Add(c.name + (img.sprite != null && img.sprite == world.SpriteData.star_on ? " on" : " off"));
+                parts.Add(c.name + (img.sprite == world.SpriteData.star_on ? " on" : " off"));
             }
             return "stars: " + string.Join(", ", parts);
         }
@@ -176,7 +173,7 @@ namespace Play
         {
             var sb = new StringBuilder();
             sb.Append("mode: " + GameData.game_mode + "  coins: " + GameData.coin + "  difficulty: " + GameData.difficulty);
-            if (world.Fade != null && world.Fade.gameObject.activeSelf) sb.Append("  (fading)");
+            if (world.Fade.gameObject.activeSelf) sb.Append("  (fading)");
             output.WriteLine(sb.ToString());
             foreach (var r in Roots())
             {
@@ -307,8 +304,6 @@ namespace Play
                 if (c != null) all.Add(c);
             }
             var byName = all.Where(c => Matches(c.transform, name)).ToList();
-            if (byName.Count == 0 && typeof(T) == typeof(Button))
-                byName = all.Where(c => Label(c.gameObject) == name).ToList();
             if (byName.Count == 0)
             {
                 var shown = string.Join(", ", all.Select(c => c.name).Distinct());
@@ -359,11 +354,9 @@ namespace Play
 
         // ------------------------------------------------------------------ touches
 
-        /// <summary>A point of the field: a building or tile by tile name, or "x,y" in world units.</summary>
+        /// <summary>A point of the field: a building or tile by tile name.</summary>
         Vector2 Point(string token)
         {
-            int comma = token.IndexOf(',');
-            if (comma > 0) return new Vector2(Number(token.Substring(0, comma)), Number(token.Substring(comma + 1)));
             GameObject best = null;
             int bestRank = int.MaxValue;
             foreach (var g in ShownObjects())
@@ -386,7 +379,7 @@ namespace Play
         /// <summary>world = camera + (screen - (320, 480)) / 100 (the 640 x 960 orthographic camera).</summary>
         Vector2 ToScreen(Vector2 p)
         {
-            Vector3 cam = world.Camera != null ? world.Camera.transform.position : new Vector3(0f, 0f, -10f);
+            Vector3 cam = world.Camera.transform.position;
             return new Vector2((p.x - cam.x) * 100f + 320f, (p.y - cam.y) * 100f + 480f);
         }
 
@@ -395,9 +388,8 @@ namespace Play
             var screen = ToScreen(worldPoint);
             for (int i = 0; i < frames; i++)
             {
-                EngineLoop.Touch(screen, i == 0 ? phase : (phase == TouchPhase.Ended ? TouchPhase.Ended : TouchPhase.Stationary));
+                EngineLoop.Touch(screen, i == 0 ? phase : TouchPhase.Stationary);
                 EngineLoop.Frame();
-                if (phase == TouchPhase.Ended) break;
             }
         }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Play
@@ -24,20 +23,12 @@ namespace Play
     {
         public ButtleManager Battle;
         public BattleTapManager BattleTap;
-        public AIManager BattleAI;
         public MapCreateManager BattleMapCreate;
-        public GameObject BattleMain;
         public GameObject BattleMapDatas;
         public GameObject BattleCharacters;
-        public GameObject BattleWorldCanvas;
         public GameObject BattleScreen;
-        public CanvasGroup BattleUI;
         public GameObject BattleSendButtons;
-        public Text BattleSendPerText;
-        public GameObject BattleStartBanner;
-        public GameObject RetireWindow;
         public ResultWindowManager Result;
-        public TutorialManager Tutorial;
         /// <summary>The back buttons of the retire and result windows (their targets are set in LinkBattle).</summary>
         public GameMainBackButton RetireBack, ResultBack;
 
@@ -48,30 +39,27 @@ namespace Play
 
         void BuildBattle()
         {
-            GameMain = Build.Obj("GameMain", (Transform)null, false);
+            GameMain = Build.Obj("GameMain", null, false);
             GameMain.tag = "GameMain";
 
-            BattlePrefabs = Build.Obj("BattlePrefabs", (Transform)null, false);
+            BattlePrefabs = Build.Obj("BattlePrefabs", null, false);
 
             // ---- the field ----
-            BattleMain = Build.Obj("BattleMain", GameMain);
-            BattleMapDatas = Build.Obj("MapDatas", BattleMain);
+            var battleMain = Build.Obj("BattleMain", GameMain);
+            BattleMapDatas = Build.Obj("MapDatas", battleMain);
             BattleMapDatas.transform.localPosition = new Vector3(0f, 0.32f, 0f);
             var circles = Build.Obj("TargetCircles", BattleMapDatas);
-            BattleCharacters = Build.Obj("Characters", BattleMain);
+            BattleCharacters = Build.Obj("Characters", battleMain);
 
             // world-space canvas: HP texts and damage bars are put at the towers' world positions
-            BattleWorldCanvas = Build.UI("Canvas", GameMain);
-            BattleWorldCanvas.AddComponent<Canvas>();
-            BattleWorldCanvas.GetComponent<RectTransform>().sizeDelta = new Vector2(640, 960);
-            BattleWorldCanvas.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+            var worldCanvas = Build.ScreenCanvas("Canvas", GameMain);
 
             // ---- prefabs ----
             BuildBattlePrefabs();
 
             // ---- managers on GameMain (Awake order: ButtleManager, AIManager, BattleTapManager) ----
             var bm = Battle = GameMain.AddComponent<ButtleManager>();
-            BattleAI = GameMain.AddComponent<AIManager>();
+            GameMain.AddComponent<AIManager>();
             var tap = BattleTap = GameMain.AddComponent<BattleTapManager>();
 
             var createObj = Build.Obj("BattleMapCreate", GameMain);
@@ -82,11 +70,11 @@ namespace Play
             create.colorData = ColorData;
 
             // ---- the screen UI ----
-            BattleScreen = BattleCanvas("BattleScreen", GameMain);
+            BattleScreen = Build.ScreenCanvas("BattleScreen", GameMain);
 
             var ui = Build.UI("BattleUI", BattleScreen);
             BattleStretch(ui);
-            BattleUI = ui.AddComponent<CanvasGroup>();
+            var uiGroup = ui.AddComponent<CanvasGroup>();
 
             var playerHp = Build.UI("PlayerHP", ui);
             playerHp.transform.localPosition = new Vector3(-200f, 440f, 0f);
@@ -103,8 +91,8 @@ namespace Play
             // the share percentage shown over the target while swiping; child 0 marks 100 %
             var perArea = Build.UI("SendPerArea", ui);
             BattleStretch(perArea);
-            BattleSendPerText = Build.Text("SendPerText", perArea, "50 %");
-            Build.Image("SendPerMax", BattleSendPerText.gameObject).gameObject.SetActive(false);
+            var sendPerText = Build.Text("SendPerText", perArea, "50 %");
+            Build.Image("SendPerMax", sendPerText.gameObject).gameObject.SetActive(false);
 
             // the send buttons put over the target in tap mode, each on a circle of radius 64
             BattleSendButtons = Build.UI("SendButtons", ui);
@@ -120,25 +108,25 @@ namespace Play
             fps.gameObject.SetActive(false);
 
             // the start banner: its clip plays a sound, a lightning and hides it (events of the clip)
-            BattleStartBanner = Build.UI("BattleStart", BattleScreen, false);
-            BattleStartBanner.AddComponent<Image>().sprite = BattleSprite("battle_start", 480, 160);
-            BattleStartBanner.AddComponent<Animator>();
-            var startEffect = BattleStartBanner.AddComponent<BattleEffect>();
-            startEffect.Lightning = Build.Image("Lightning", BattleStartBanner).gameObject;
-            startEffect.don_se = BattleClip("don");
-            startEffect.thander_se = BattleClip("thunder");
+            var startBanner = Build.UI("BattleStart", BattleScreen, false);
+            startBanner.AddComponent<Image>().sprite = Build.BlankSprite("battle_start", 480, 160);
+            startBanner.AddComponent<Animator>();
+            var startEffect = startBanner.AddComponent<BattleEffect>();
+            startEffect.Lightning = Build.Image("Lightning", startBanner).gameObject;
+            startEffect.don_se = Build.Clip("don");
+            startEffect.thander_se = Build.Clip("thunder");
             startEffect.game_manager = GameManager;
-            BattleStartBanner.AddComponent<EndAnimation>();
+            startBanner.AddComponent<EndAnimation>();
 
-            Tutorial = BuildBattleTutorial();
-            RetireWindow = BuildRetireWindow();
+            var tutorial = BuildBattleTutorial();
+            var retireWindow = BuildRetireWindow();
             Result = BuildResultWindow();
 
             // ---- ButtleManager ----
             bm.map_create_manager = create;
             bm.colorData = ColorData;
             bm.DamageBar = DamageBarPrefab;
-            bm.Canvas = BattleWorldCanvas;
+            bm.Canvas = worldCanvas;
             bm.HP_Text = HPTextPrefab;
             bm.MapDatas = BattleMapDatas;
             bm.Character_parent = BattleCharacters;
@@ -156,7 +144,7 @@ namespace Play
             towerAttack.AddComponent<ParticleController>();
             bm.EffectTowerAttack = towerAttack;
             var warp = Build.Obj("EffectWarpAttack", BattlePrefabs);
-            warp.AddComponent<SpriteRenderer>().sprite = BattleSprite("warp", 64, 64);
+            warp.AddComponent<SpriteRenderer>().sprite = Build.BlankSprite("warp", 64, 64);
             warp.AddComponent<ParticleController>();
             bm.EffectWarpAttack = warp;
             var jump = Build.Obj("EffectJump", BattlePrefabs);
@@ -164,31 +152,31 @@ namespace Play
             jump.AddComponent<Animator>();
             jump.AddComponent<JampAnimation>();
             bm.EffectJump = jump;
-            bm.tutorial = Tutorial;
+            bm.tutorial = tutorial;
             bm.player_hp = playerHp;
             bm.player_max_hp = maxHp;
             bm.player_now_hp = nowHp;
-            bm.retire_window = RetireWindow;
-            bm.BattleStatrtSprite = BattleStartBanner;
+            bm.retire_window = retireWindow;
+            bm.BattleStatrtSprite = startBanner;
             bm.ResultWindow = Result.gameObject;
-            bm.ui_canvas = BattleUI;
+            bm.ui_canvas = uiGroup;
             bm.game_manager = GameManager;
-            bm.battle_bgm = BattleClip("battle");
-            bm.bomb_se = BattleClip("bomb");
-            bm.tower_attack_se = BattleClip("tower_attack");
-            bm.monster_attack_se = BattleClip("monster_attack");
-            bm.get_tower_se = BattleClip("get_tower");
-            bm.warp_se = BattleClip("warp");
-            bm.jump_se = BattleClip("jump");
+            bm.battle_bgm = Build.Clip("battle");
+            bm.bomb_se = Build.Clip("bomb");
+            bm.tower_attack_se = Build.Clip("tower_attack");
+            bm.monster_attack_se = Build.Clip("monster_attack");
+            bm.get_tower_se = Build.Clip("get_tower");
+            bm.warp_se = Build.Clip("warp");
+            bm.jump_se = Build.Clip("jump");
             bm.fade = Fade;
-            // CoinObject: the shared coin display, set in LinkBattle
+            bm.CoinObject = CoinObject;
 
             // ---- BattleTapManager ----
             tap.Character = SoldierPrefab;
             tap.TargetCirclePrefab = TargetCirclePrefab;
             tap.TargetCircleEnemyPrefab = EnemyCirclePrefab;
             tap.Parent = circles;
-            tap.send_per_text = BattleSendPerText;
+            tap.send_per_text = sendPerText;
             tap.SendButtons = BattleSendButtons;
         }
 
@@ -208,7 +196,7 @@ namespace Play
             // and range circles while marching
             var soldier = SoldierPrefab = Build.Obj("Soldier", p);
             soldier.layer = LayerMask.NameToLayer("Character");
-            Build.Obj("Sprite", soldier).AddComponent<SpriteRenderer>().sprite = BattleSprite("chara", 32, 32);
+            Build.Obj("Sprite", soldier).AddComponent<SpriteRenderer>().sprite = Build.BlankSprite("chara", 32, 32);
             soldier.AddComponent<Animator>();
             var sc = soldier.AddComponent<BoxCollider2D>();
             sc.isTrigger = true;
@@ -219,13 +207,13 @@ namespace Play
 
             // the summon tower's monster: picture on child 0
             var monster = MonsterPrefab = Build.Obj("Monster", p);
-            Build.Obj("Sprite", monster).AddComponent<SpriteRenderer>().sprite = BattleSprite("monster", 64, 64);
+            Build.Obj("Sprite", monster).AddComponent<SpriteRenderer>().sprite = Build.BlankSprite("monster", 64, 64);
             monster.AddComponent<Animator>();
             monster.AddComponent<MonsterManager>();
 
             // range of castles and summon towers: scaled 5 by createAimCircle, so 1.6 units across
             var aim = AimCirclePrefab = Build.Obj("AimCircle", p);
-            aim.AddComponent<SpriteRenderer>().sprite = BattleSprite("aim_circle", 32, 32);
+            aim.AddComponent<SpriteRenderer>().sprite = Build.BlankSprite("aim_circle", 32, 32);
             var ac = aim.AddComponent<BoxCollider2D>();
             ac.isTrigger = true;
             ac.size = new Vector2(0.32f, 0.32f);
@@ -235,9 +223,9 @@ namespace Play
             // tower's width), the line grows up from its foot (its y scale is the length) and is
             // a trigger that meets blocking map chips
             var target = TargetCirclePrefab = Build.Obj("TargetCircle", p);
-            Build.Obj("circle", target).AddComponent<SpriteRenderer>().sprite = BattleSprite("target_circle", 100, 100);
+            Build.Obj("circle", target).AddComponent<SpriteRenderer>().sprite = Build.BlankSprite("target_circle", 100, 100);
             var line = Build.Obj("line", target);
-            line.AddComponent<SpriteRenderer>().sprite = BattleSprite("target_line", 4, 3, 2f, 0f);
+            line.AddComponent<SpriteRenderer>().sprite = Build.BlankSprite("target_line", 4, 3, 2f, 0f);
             var lc = line.AddComponent<BoxCollider2D>();
             lc.isTrigger = true;
             lc.size = new Vector2(0.04f, 0.03f);
@@ -246,7 +234,7 @@ namespace Play
             line.AddComponent<TargetLineManager>();
 
             var enemy = EnemyCirclePrefab = Build.Obj("TargetCircleEnemy", p);
-            enemy.AddComponent<SpriteRenderer>().sprite = BattleSprite("target_circle_enemy", 100, 100);
+            enemy.AddComponent<SpriteRenderer>().sprite = Build.BlankSprite("target_circle_enemy", 100, 100);
 
             // the ring gauge of a tower under attack: one ring per owner, a label per side
             var bar = DamageBarPrefab = Build.UI("DamageBar", p);
@@ -273,14 +261,14 @@ namespace Play
 
         Image BattleGauge(string name, GameObject parent)
         {
-            return Build.Image(name, parent, BattleSprite("gauge", 100, 100));
+            return Build.Image(name, parent, Build.BlankSprite("gauge", 100, 100));
         }
 
         SpriteRenderer BattleEffectPrefab(string name, int w, int h)
         {
             var e = Build.Obj(name, BattlePrefabs);
             var sr = e.AddComponent<SpriteRenderer>();
-            sr.sprite = BattleSprite(name, w, h);
+            sr.sprite = Build.BlankSprite(name, w, h);
             e.AddComponent<Animator>();
             e.AddComponent<EffectManager>();
             return sr;
@@ -320,32 +308,26 @@ namespace Play
             panel.AddComponent<Image>();
             panel.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 240);
             panel.transform.localPosition = new Vector3(0f, -300f, 0f);
-            BattleLocText("Tutorial" + stage + "Text", panel, text);
-            var close = Build.Button("Tutorial" + stage + "Close", panel, "OK", null);
-            BattleCloseOn(close, panel);
+            Build.LocText("Tutorial" + stage + "Text", panel, text);
+            Build.CloseOn(Build.Button("Tutorial" + stage + "Close", panel, "OK", null), panel);
             return panel;
         }
 
         GameObject BuildRetireWindow()
         {
             var bm = Battle;
-            var w = Build.UI("RetireWindow", BattleScreen, false);
-            w.AddComponent<Image>();
+            var w = Build.Window("RetireWindow", BattleScreen);
             w.GetComponent<RectTransform>().sizeDelta = new Vector2(520, 320);
-            BattleLocText("RetireText", w, TextData.TextType.text_check_retire);
+            Build.LocText("RetireText", w, TextData.TextType.text_check_retire);
 
             // leave: time runs again, the window closes and the fade goes back where play began
-            var yes = Build.Button("RetireYes", w, "", null);
-            yes.transform.Find("Text").gameObject.AddComponent<LocalizeText>().text_type = TextData.TextType.button_retire;
-            yes.onClick.AddListener(bm.offRetireWindow);
-            BattleCloseOn(yes, w);
+            var yes = Build.LocButton("RetireYes", w, TextData.TextType.button_retire, bm.offRetireWindow);
+            Build.CloseOn(yes, w);
             RetireBack = yes.gameObject.AddComponent<GameMainBackButton>();
             yes.onClick.AddListener(RetireBack.OnButton);
 
             // go on: time runs again and the window closes
-            var no = Build.Button("RetireNo", w, "Continue", null);
-            no.onClick.AddListener(bm.offRetireWindow);
-            BattleCloseOn(no, w);
+            Build.CloseOn(Build.Button("RetireNo", w, "Continue", bm.offRetireWindow), w);
             return w;
         }
 
@@ -366,7 +348,7 @@ namespace Play
             var failed = Build.Text("Failed", w, "Failed").gameObject;
             failed.transform.localPosition = new Vector3(0f, 330f, 0f);
             failed.AddComponent<Animator>();
-            var fa = failed.AddComponent<FaildAnimation>();
+            failed.AddComponent<FaildAnimation>();
             failed.SetActive(false);
             var clear = Build.Text("Clear", w, "Clear").gameObject;
             clear.transform.localPosition = new Vector3(0f, 330f, 0f);
@@ -386,14 +368,13 @@ namespace Play
             var exp = Build.Slider("Exp", panel, 0, 100, 0);
             exp.transform.localPosition = new Vector3(0f, 60f, 0f);
             var getCoin = Build.UI("GetCoin", panel, false);
-            getCoin.transform.localPosition = new Vector3(0f, 0f, 0f);
             Build.Text("GetCoinLabel", getCoin, "Coin +1");
             var coinMgr = getCoin.AddComponent<CoinObjectManager>();
             coinMgr.coin_text = Build.Text("GetCoinText", getCoin, "0");
 
             var good = Build.Button("ResultLike", panel, "Like", r.OnGoodButton);
             good.transform.localPosition = new Vector3(-120f, -80f, 0f);
-            var tweet = Build.Button("ResultShare", panel, "Share", null);
+            var tweet = Build.Button("ResultShare", panel, "Share", Share.OnShare);
             tweet.transform.localPosition = new Vector3(120f, -80f, 0f);
 
             var back = Build.Button("ResultBack", panel, "Back", r.OnAdButton);
@@ -403,7 +384,6 @@ namespace Play
             var retry = Build.Button("ResultRetry", panel, "Retry", r.OnAdButton);
             retry.transform.localPosition = new Vector3(120f, -200f, 0f);
             retry.onClick.AddListener(bm.startResetGame);
-            fa.next_object = null;
 
             // shown while the like is sent
             var loading = Build.UI("ResultLoading", w, false);
@@ -422,10 +402,11 @@ namespace Play
             r.TweetButton = tweet.gameObject;
             r.exp_slider = exp;
             r.get_coin_object = getCoin;
-            r.win_bgm = BattleClip("win");
-            r.lose_bgm = BattleClip("lose");
-            r.coin_se = BattleClip("coin");
-            // db_manager, ad: LinkBattle
+            r.win_bgm = Build.Clip("win");
+            r.lose_bgm = Build.Clip("lose");
+            r.coin_se = Build.Clip("coin");
+            r.db_manager = DB;
+            r.ad = Ads;
             return r;
         }
 
@@ -438,21 +419,13 @@ namespace Play
             effect.AddComponent<Animator>();
             var sa = effect.AddComponent<StarAnimation>();
             sa.game_manager = GameManager;
-            sa.get_star_se = BattleClip("get_star");
+            sa.get_star_se = Build.Clip("get_star");
             effect.SetActive(false);
             return star;
         }
 
         void LinkBattle()
         {
-            var share = Share;
-            var tweet = Result.TweetButton.GetComponent<Button>();
-            tweet.onClick.AddListener(() => share.OnShare());
-
-            Battle.CoinObject = CoinObject;
-            Result.db_manager = DB;
-            Result.ad = Ads;
-
             foreach (var back in new[] { RetireBack, ResultBack })
             {
                 back.Main = GameMain;
@@ -461,58 +434,11 @@ namespace Play
                 back.MapEditor = MapEditor;
                 back.fade = Fade;
             }
-
-            if (Fade != null) Fade.battle_manager = Battle;
-        }
-
-        // ---- small helpers of this file ----
-
-        /// <summary>A screen canvas: 640 x 960 UI pixels, 1/100 world unit each.</summary>
-        static GameObject BattleCanvas(string name, GameObject parent)
-        {
-            var c = Build.UI(name, parent);
-            c.AddComponent<Canvas>();
-            c.GetComponent<RectTransform>().sizeDelta = new Vector2(640, 960);
-            c.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
-            return c;
         }
 
         static void BattleStretch(GameObject go)
         {
             go.GetComponent<RectTransform>().sizeDelta = new Vector2(640, 960);
-        }
-
-        static Text BattleLocText(string name, GameObject parent, TextData.TextType type)
-        {
-            var t = Build.Text(name, parent);
-            t.gameObject.AddComponent<LocalizeText>().text_type = type;
-            return t;
-        }
-
-        static void BattleCloseOn(Button b, GameObject window)
-        {
-            var c = b.gameObject.AddComponent<CloseButton>();
-            c.CloseWindow = window;
-            b.onClick.AddListener(c.OnButton);
-        }
-
-        /// <summary>A blank placeholder picture: w x h pixels, pivot in pixels (centre by default).</summary>
-        static Sprite BattleSprite(string name, int w, int h, float px = -1f, float py = -1f)
-        {
-            var tex = new Texture2D(w, h);
-            tex.name = name;
-            var pivot = new Vector2(px < 0 ? 0.5f : px / w, py < 0 ? 0.5f : py / h);
-            var s = Sprite.Create(tex, new Rect(0, 0, w, h), pivot, 100f);
-            s.name = name;
-            return s;
-        }
-
-        /// <summary>A blank clip with the name the sound printer shows.</summary>
-        static AudioClip BattleClip(string name)
-        {
-            var c = AudioClip.Create(name, 1, 1, 44100, false);
-            c.name = name;
-            return c;
         }
     }
 }

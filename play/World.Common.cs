@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 
 namespace Play
 {
@@ -10,37 +9,29 @@ namespace Play
     {
         /// <summary>The coin display (CoinObjectManager) on the common canvas; screens show and hide it.</summary>
         public GameObject CoinObject;
-        public Text CoinText;
-        /// <summary>The window admob opens when a reward video gave a coin.</summary>
-        public GameObject GetCoinWindow;
         /// <summary>The menu music: title, stage list and shared maps play this one clip, so it does not restart between them.</summary>
         public AudioClip TitleBgm;
-        public AudioClip ButtonSe;
 
         void BuildCommon()
         {
             ResetGameStatics();
 
             // ---- camera, canvas, event system ----
-            var camObj = Build.Obj("Main Camera", (Transform)null);
+            var camObj = Build.Obj("Main Camera", null);
             camObj.tag = "MainCamera";
             camObj.transform.position = new Vector3(0f, 0f, -10f);
             Camera = camObj.AddComponent<Camera>();
             Camera.orthographic = true;
             Camera.orthographicSize = 4.8f;
 
-            Canvas = Build.UI("Canvas", (GameObject)null);
-            Canvas.AddComponent<Canvas>();
-            Canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(640, 960);
-            Canvas.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+            Canvas = Build.ScreenCanvas("Canvas", null);
 
-            var es = Build.Obj("EventSystem", (Transform)null);
-            es.AddComponent<EventSystem>();
+            Build.Obj("EventSystem", null).AddComponent<EventSystem>();
 
             // ---- data (Awake order: TextData, SpriteData, MapChipMasterData, ColorData) ----
-            TextData = Build.Obj("TextData", (Transform)null).AddComponent<TextData>();
+            Build.Obj("TextData", null).AddComponent<TextData>();
 
-            var sprites = Build.Obj("SpriteData", (Transform)null);
+            var sprites = Build.Obj("SpriteData", null);
             sprites.tag = "Sprites";
             SpriteData = sprites.AddComponent<SpriteData>();
             FillSprites(SpriteData);
@@ -51,12 +42,12 @@ namespace Play
             CoinObject = Build.UI("CoinObject", Canvas);
             CoinObject.GetComponent<RectTransform>().localPosition = new Vector3(220f, 440f, 0f);
             Build.Image("CoinIcon", CoinObject, Build.BlankSprite("coin", 32, 32));
-            CoinText = Build.Text("CoinText", CoinObject, "0");
-            CoinObject.AddComponent<CoinObjectManager>().coin_text = CoinText;
+            var coinText = Build.Text("CoinText", CoinObject, "0");
+            CoinObject.AddComponent<CoinObjectManager>().coin_text = coinText;
             CoinObject.SetActive(false);
 
             // ---- GameManager (tag Manager) with its audio and the share ----
-            var gmObj = Build.Obj("GameManager", (Transform)null);
+            var gmObj = Build.Obj("GameManager", null);
             gmObj.tag = "Manager";
             var gm = GameManager = gmObj.AddComponent<GameManager>();
             var bgm = gmObj.AddComponent<AudioSource>();
@@ -67,13 +58,12 @@ namespace Play
             se.playOnAwake = false;
             Share = gmObj.AddComponent<ShareManager>();   // gets GameManager from its own object
 
-            TitleBgm = MakeClip("title");
-            ButtonSe = MakeClip("button");
+            TitleBgm = Build.Clip("title");
 
-            gm.coin_text = CoinText;
+            gm.coin_text = coinText;
             gm.BGM_Source = bgm;
             gm.SE_Source = se;
-            gm.button_se = ButtonSe;
+            gm.button_se = Build.Clip("button");
             gm.japanese_font = new Font("japanese");
             gm.default_font = new Font("default");
             gm.spriteData = SpriteData;
@@ -81,7 +71,7 @@ namespace Play
             gm.colorData = ColorData;
 
             // ---- the white fade over the whole screen ----
-            var fadeObj = Build.Obj("FadeOut", (Transform)null);
+            var fadeObj = Build.Obj("FadeOut", null);
             fadeObj.transform.position = new Vector3(0f, 0f, -5f);
             var fadeRenderer = fadeObj.AddComponent<SpriteRenderer>();
             fadeRenderer.sprite = Build.BlankSprite("fade", 640, 960);
@@ -93,55 +83,35 @@ namespace Play
             gm.fade = Fade;
 
             // ---- ads, with the window shown when a reward video gave a coin ----
-            GetCoinWindow = Build.UI("GetCoinWindow", Canvas, false);
-            GetCoinWindow.AddComponent<Image>();
-            GetCoinWindow.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 240);
-            Build.Image("Coin", GetCoinWindow, Build.BlankSprite("coin", 32, 32));
-            Build.Text("Text", GetCoinWindow, "+1");
-            var coinOk = Build.Button("GetCoinOK", GetCoinWindow, "OK", null);
-            var coinClose = coinOk.gameObject.AddComponent<CloseButton>();
-            coinClose.CloseWindow = GetCoinWindow;
-            coinOk.onClick.AddListener(coinClose.OnButton);
+            var coinWindow = Build.Window("GetCoinWindow", Canvas);
+            coinWindow.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 240);
+            Build.Image("Coin", coinWindow, Build.BlankSprite("coin", 32, 32));
+            Build.Text("Text", coinWindow, "+1");
+            Build.CloseOn(Build.Button("GetCoinOK", coinWindow, "OK", null), coinWindow);
 
-            var adObj = Build.Obj("admob", (Transform)null);
-            Ads = adObj.AddComponent<admob>();
+            Ads = Build.Obj("admob", null).AddComponent<admob>();
             // Google's published test ad units (the real ones are the publisher's).
             Ads.Android_Banner = "ca-app-pub-3940256099942544/6300978111";
             Ads.Android_Interstitial = "ca-app-pub-3940256099942544/1033173712";
             Ads.Android_Reward = "ca-app-pub-3940256099942544/5224354917";
-            Ads.ios_Banner = "ca-app-pub-3940256099942544/2934735716";
-            Ads.ios_Interstitial = "ca-app-pub-3940256099942544/4411468910";
-            Ads.ios_Reward = "ca-app-pub-3940256099942544/1712485313";
             Ads.game_manager = gm;
-            Ads.GetCoinWindow = GetCoinWindow;
+            Ads.GetCoinWindow = coinWindow;
 
             // ---- the online database (ErrorWindow and every_map come from the shared-maps screen, in LinkCommon) ----
-            var dbObj = Build.Obj("DBManager", (Transform)null);
-            DB = dbObj.AddComponent<DBManager>();
+            DB = Build.Obj("DBManager", null).AddComponent<DBManager>();
             DB.IdentityPoolId = "us-east-1:00000000-0000-0000-0000-000000000000";
         }
 
         void LinkCommon()
         {
             GameManager.Title = Title;
-            var close = new List<GameObject>();
-            foreach (var s in new[] { StageSelect, StageDetail, GameMain, EveryOneMap, MapEditor })
-                if (s != null) close.Add(s);
-            GameManager.CloseObjects = close.ToArray();
-            if (StageDetail != null) GameManager.stageDtailManager = StageDetail.GetComponent<StageDetailManager>();
+            GameManager.CloseObjects = new[] { StageSelect, StageDetail, GameMain, EveryOneMap, MapEditor };
+            GameManager.stageDtailManager = StageDetailManager;
 
             Fade.battle_manager = Battle;
 
             DB.ErrorWindow = ErrorWindow;
             DB.every_map = EveryOneMapManager;
-        }
-
-        /// <summary>A blank clip; the music and sound printers show its name.</summary>
-        static AudioClip MakeClip(string name)
-        {
-            var c = AudioClip.Create(name, 1, 1, 44100, false);
-            c.name = name;
-            return c;
         }
 
         /// <summary>

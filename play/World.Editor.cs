@@ -10,12 +10,6 @@ namespace Play
         // Editor objects that other screens or the shell may need.
         public MapManager MapManager;
         public MapEditWindow MapEditWindow;
-        public GameObject EditorCanvas;
-
-        // The editor's windows (shown by the scripts through SetActive).
-        GameObject editPowerWindow, editNameWindow, editMessageWindow, editSaveCompleteWindow,
-            editCheckLocalDataWindow, editConfChangeMapWindow, editPowerErrorWindow,
-            editNoneSaveWindow, editCheckTestPlayWindow, editLoading;
 
         /// <summary>
         /// An object that stands for a prefab: active itself but kept under an inactive holder, so
@@ -24,49 +18,8 @@ namespace Play
         GameObject editorPrefabs;
         GameObject EditorPrefab(string name)
         {
-            if (editorPrefabs == null) editorPrefabs = Build.Obj("EditorPrefabs", (Transform)null, false);
+            if (editorPrefabs == null) editorPrefabs = Build.Obj("EditorPrefabs", null, false);
             return Build.Obj(name, editorPrefabs);
-        }
-
-        /// <summary>A text whose string comes from TextData, as the scenes' LocalizeText did.</summary>
-        static Text LocText(string name, GameObject parent, TextData.TextType type)
-        {
-            var t = Build.Text(name, parent);
-            t.gameObject.AddComponent<LocalizeText>().text_type = type;
-            return t;
-        }
-
-        /// <summary>A button whose label comes from TextData.</summary>
-        static Button LocButton(string name, GameObject parent, TextData.TextType type, UnityEngine.Events.UnityAction onClick)
-        {
-            var b = Build.Button(name, parent, "", onClick);
-            b.transform.Find("Text").gameObject.AddComponent<LocalizeText>().text_type = type;
-            return b;
-        }
-
-        /// <summary>A screen canvas: 640 x 960 UI pixels at 1/100 world unit each, as the scenes' camera canvases.</summary>
-        static GameObject ScreenCanvas(string name, GameObject parent)
-        {
-            var c = Build.UI(name, parent);
-            c.AddComponent<Canvas>();
-            c.GetComponent<RectTransform>().sizeDelta = new Vector2(640, 960);
-            c.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
-            return c;
-        }
-
-        static GameObject Window(string name, GameObject parent)
-        {
-            var w = Build.UI(name, parent, false);
-            w.AddComponent<Image>();
-            w.GetComponent<RectTransform>().sizeDelta = new Vector2(560, 400);
-            return w;
-        }
-
-        static void CloseOn(Button b, GameObject window)
-        {
-            var c = b.gameObject.AddComponent<CloseButton>();
-            c.CloseWindow = window;
-            b.onClick.AddListener(c.OnButton);
         }
 
         void BuildEditor()
@@ -75,7 +28,7 @@ namespace Play
             // first (it drops the edit buttons destroyed on the last close and sets terrain 0), so that
             // MapManager.OnEnable can rebuild a test-played draft with its own terrain afterwards
             // (the other order throws on the stale buttons when coming back from test play).
-            MapEditor = Build.Obj("MapEditor", (Transform)null, false);
+            MapEditor = Build.Obj("MapEditor", null, false);
             MapEditor.tag = "EditWindow";
             var ew = MapEditWindow = MapEditor.AddComponent<MapEditWindow>();
             var mm = MapManager = MapEditor.AddComponent<MapManager>();
@@ -116,15 +69,15 @@ namespace Play
             var chipData = Build.Obj("SelectChip", MapEditor).AddComponent<MapChipData>();
 
             // ---- the UI ----
-            EditorCanvas = ScreenCanvas("Canvas", MapEditor);
-            var canvasGroup = EditorCanvas.AddComponent<CanvasGroup>();
+            var canvas = Build.ScreenCanvas("Canvas", MapEditor);
+            var canvasGroup = canvas.AddComponent<CanvasGroup>();
 
-            var editWindowObj = Build.UI("EditWindow", EditorCanvas);
+            var editWindowObj = Build.UI("EditWindow", canvas);
             editWindowObj.GetComponent<RectTransform>().localPosition = new Vector3(0f, -400f, 0f);
 
             var scroll = Build.UI("Scroll", editWindowObj);
             var contents = Build.UI("Contents", scroll);
-            var powerText = LocText("PowerText", editWindowObj, TextData.TextType.text_power_window);
+            var powerText = Build.LocText("PowerText", editWindowObj, TextData.TextType.text_power_window);
             powerText.gameObject.SetActive(false);
 
             // the edit buttons: name = slot index (parsed by MapEditWindow), selection frame on the
@@ -163,14 +116,14 @@ namespace Play
 
             // ---- windows ----
             // power window: building, owner buttons around it, limit and starting strength
-            var pw = editPowerWindow = Window("PowerWindow", EditorCanvas);
+            var pw = Build.Window("PowerWindow", canvas);
             pw.layer = LayerMask.NameToLayer("Window");
             pw.GetComponent<RectTransform>().localPosition = new Vector3(0f, -240f, 0f);
             pw.GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 440f);
             pw.AddComponent<BoxCollider2D>().size = new Vector2(600f, 440f);
             pw.AddComponent<WindowAnimation>();
             var pwm = pw.AddComponent<PowerWindowManager>();
-            LocText("Title", pw, TextData.TextType.power_setting_title);
+            Build.LocText("Title", pw, TextData.TextType.power_setting_title);
             var owners = Build.UI("Owners", pw);
             owners.GetComponent<RectTransform>().localPosition = new Vector3(-160f, 60f, 0f);
             pwm.building_image = Build.Image("BuildingImage", owners);
@@ -200,14 +153,14 @@ namespace Play
             pwm.power_detail = Build.Text("PowerDetail", pw);
 
             var limitGroup = Build.UI("Limit", pw);
-            LocText("Label", limitGroup, TextData.TextType.text_durability_building);
+            Build.LocText("Label", limitGroup, TextData.TextType.text_durability_building);
             var limit = pwm.limit_slider = Build.Slider("LimitSlider", limitGroup, 0f, 1f, 0f);
             limit.gameObject.AddComponent<SliderManager>().value_text = Build.Text("Value", limitGroup);
             SliderStep("LimitMinus", limitGroup, limit, -1);
             SliderStep("LimitPlus", limitGroup, limit, 1);
 
             var initGroup = Build.UI("Init", pw);   // init_slider's parent: hidden for unowned buildings
-            LocText("Label", initGroup, TextData.TextType.text_init_chara_num);
+            Build.LocText("Label", initGroup, TextData.TextType.text_init_chara_num);
             var init = pwm.init_slider = Build.Slider("InitSlider", initGroup, 0f, 1f, 0f);
             init.gameObject.AddComponent<SliderManager>().value_text = Build.Text("Value", initGroup);
             var initCap = init.gameObject.AddComponent<InitSlider>();
@@ -221,75 +174,70 @@ namespace Play
             pwm.map_manager = mm;
 
             // map name window (upload)
-            var nw = editNameWindow = Window("NameWindow", EditorCanvas);
+            var nw = Build.Window("NameWindow", canvas);
             nw.AddComponent<Animator>();
             nw.AddComponent<WindowAnimation>();
             var nwm = nw.AddComponent<MapNameWindowManager>();
-            LocText("Title", nw, TextData.TextType.text_enter_map_name);
-            LocText("Notice1", nw, TextData.TextType.text_enter_map_notice1);
-            LocText("Notice2", nw, TextData.TextType.text_enter_map_notice2);
-            nwm.input = InputField("MapNameInput", nw);
-            nwm.error_text = LocText("Error", nw, TextData.TextType.text_enter_map_error);
+            Build.LocText("Title", nw, TextData.TextType.text_enter_map_name);
+            Build.LocText("Notice1", nw, TextData.TextType.text_enter_map_notice1);
+            Build.LocText("Notice2", nw, TextData.TextType.text_enter_map_notice2);
+            nwm.input = Build.InputField("MapNameInput", nw);
+            nwm.error_text = Build.LocText("Error", nw, TextData.TextType.text_enter_map_error);
             nwm.error_text.gameObject.SetActive(false);
             nwm.map_manager = mm;
             Build.Button("NameOK", nw, "OK", nwm.onButton);
             Build.Button("NameCancel", nw, "Cancel", nw.GetComponent<WindowAnimation>().closeWindow);
 
             // message window (local save done)
-            var msg = editMessageWindow = Window("MessageWindow", EditorCanvas);
+            var msg = Build.Window("MessageWindow", canvas);
             var msgm = msg.AddComponent<MessageWindowManager>();
             msgm.text = Build.Text("Text", msg);
-            CloseOn(Build.Button("MessageOK", msg, "OK", null), msg);
+            Build.CloseOn(Build.Button("MessageOK", msg, "OK", null), msg);
 
             // upload done: the map's share
-            var done = editSaveCompleteWindow = Window("ServerSaveCompleteWindow", EditorCanvas);
-            LocText("Text", done, TextData.TextType.server_save_success);
-            LocButton("UploadShare", done, TextData.TextType.sns_share, Share.OnShareCreateMap);
-            CloseOn(Build.Button("UploadOK", done, "OK", null), done);
+            var done = Build.Window("ServerSaveCompleteWindow", canvas);
+            Build.LocText("Text", done, TextData.TextType.server_save_success);
+            Build.LocButton("UploadShare", done, TextData.TextType.sns_share, Share.OnShareCreateMap);
+            Build.CloseOn(Build.Button("UploadOK", done, "OK", null), done);
 
             // a draft is left: load it or start anew
-            var cl = editCheckLocalDataWindow = Window("CheckLocalDataWindow", EditorCanvas);
-            LocText("Title", cl, TextData.TextType.text_title_load_data);
-            LocText("Text", cl, TextData.TextType.text_text_load_data);
-            var loadDraft = LocButton("LoadDraft", cl, TextData.TextType.button_load_file, mm.createTempMap);
-            CloseOn(loadDraft, cl);
-            CloseOn(LocButton("CreateNew", cl, TextData.TextType.button_create_new, null), cl);
+            var cl = Build.Window("CheckLocalDataWindow", canvas);
+            Build.LocText("Title", cl, TextData.TextType.text_title_load_data);
+            Build.LocText("Text", cl, TextData.TextType.text_text_load_data);
+            var loadDraft = Build.LocButton("LoadDraft", cl, TextData.TextType.button_load_file, mm.createTempMap);
+            Build.CloseOn(loadDraft, cl);
+            Build.CloseOn(Build.LocButton("CreateNew", cl, TextData.TextType.button_create_new, null), cl);
 
             // terrain change while special chips are placed
-            var cc = editConfChangeMapWindow = Window("ConfChangeMapWindow", EditorCanvas);
-            LocText("Text", cc, TextData.TextType.text_change_map_notice);
-            CloseOn(Build.Button("ChangeMapYes", cc, "Yes", () => ew.confChangeMapButton(true)), cc);
-            CloseOn(Build.Button("ChangeMapNo", cc, "No", () => ew.confChangeMapButton(false)), cc);
+            var cc = Build.Window("ConfChangeMapWindow", canvas);
+            Build.LocText("Text", cc, TextData.TextType.text_change_map_notice);
+            Build.CloseOn(Build.Button("ChangeMapYes", cc, "Yes", () => ew.confChangeMapButton(true)), cc);
+            Build.CloseOn(Build.Button("ChangeMapNo", cc, "No", () => ew.confChangeMapButton(false)), cc);
 
             // no player or no enemy building
-            var pe = editPowerErrorWindow = Window("PowerErrorWindow", EditorCanvas);
-            LocText("Title", pe, TextData.TextType.text_error_power_title);
-            LocText("Notice1", pe, TextData.TextType.text_error_power_notice1);
-            LocText("Notice2", pe, TextData.TextType.text_error_power_notice2);
-            CloseOn(Build.Button("PowerErrorOK", pe, "OK", null), pe);
+            var pe = Build.Window("PowerErrorWindow", canvas);
+            Build.LocText("Title", pe, TextData.TextType.text_error_power_title);
+            Build.LocText("Notice1", pe, TextData.TextType.text_error_power_notice1);
+            Build.LocText("Notice2", pe, TextData.TextType.text_error_power_notice2);
+            Build.CloseOn(Build.Button("PowerErrorOK", pe, "OK", null), pe);
 
             // leaving with unsaved changes
-            var ns = editNoneSaveWindow = Window("NoneSaveWindow", EditorCanvas);
-            LocText("Title", ns, TextData.TextType.text_local_save_none_title);
-            LocText("Text", ns, TextData.TextType.text_local_save_none_notice);
+            var ns = Build.Window("NoneSaveWindow", canvas);
+            Build.LocText("Title", ns, TextData.TextType.text_local_save_none_title);
+            Build.LocText("Text", ns, TextData.TextType.text_local_save_none_notice);
             var leaveYes = Build.Button("LeaveYes", ns, "Yes", GameManager.backTitle);
-            CloseOn(leaveYes, ns);
-            CloseOn(Build.Button("LeaveNo", ns, "No", null), ns);
+            Build.CloseOn(leaveYes, ns);
+            Build.CloseOn(Build.Button("LeaveNo", ns, "No", null), ns);
 
             // upload asks for a cleared test play first
-            var ct = editCheckTestPlayWindow = Window("CheckTestPlayWindow", EditorCanvas);
-            LocText("Text", ct, TextData.TextType.check_test_play);
-            var testYes = LocButton("TestPlayYes", ct, TextData.TextType.test_button, ew.startTestPlay);
-            CloseOn(testYes, ct);
-            CloseOn(Build.Button("TestPlayNo", ct, "Cancel", null), ct);
+            var ct = Build.Window("CheckTestPlayWindow", canvas);
+            Build.LocText("Text", ct, TextData.TextType.check_test_play);
+            var testYes = Build.LocButton("TestPlayYes", ct, TextData.TextType.test_button, ew.startTestPlay);
+            Build.CloseOn(testYes, ct);
+            Build.CloseOn(Build.Button("TestPlayNo", ct, "Cancel", null), ct);
 
             // loading while the map is uploaded: the editor's canvas is locked
-            var loading = editLoading = Build.UI("Loading", EditorCanvas, false);
-            var black = Build.Image("Black", loading).gameObject;
-            black.SetActive(false);
-            var lm = loading.AddComponent<LoadingManager>();
-            lm.canvas = new CanvasGroup[] { canvasGroup };
-            lm.black = black;
+            var loading = Build.Loading("Loading", canvas, canvasGroup);
             // windows stay usable over the lock (the error window's Retry, for one)
 
             // ---- fields ----
@@ -306,7 +254,7 @@ namespace Play
             mm.CheckLocalDataWindow = cl;
             mm.circle_sprite = circle;
             mm.game_manager = GameManager;
-            mm.edit_bgm = MakeClip("map_editor");
+            mm.edit_bgm = Build.Clip("map_editor");
             mm.ad = Ads;
             mm.db_manager = DB;
             mm.message_window = msgm;
@@ -328,6 +276,7 @@ namespace Play
             ew.none_save_window = ns;
             ew.check_test_play_window = ct;
             ew.fade = Fade;
+            ew.game_main_object = GameMain;
         }
 
         void SliderStep(string name, GameObject parent, Slider slider, int num)
@@ -337,21 +286,6 @@ namespace Play
             c.slider = slider;
             c.num = num;
             b.onClick.AddListener(c.onButton);
-        }
-
-        static InputField InputField(string name, GameObject parent)
-        {
-            var go = Build.UI(name, parent);
-            go.AddComponent<Image>();
-            var text = Build.Text("Text", go);
-            var input = go.AddComponent<InputField>();
-            input.textComponent = text;
-            return input;
-        }
-
-        void LinkEditor()
-        {
-            MapEditWindow.game_main_object = GameMain;
         }
     }
 }

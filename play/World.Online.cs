@@ -15,7 +15,7 @@ namespace Play
 
         void BuildOnline()
         {
-            EveryOneMap = Build.Obj("EveryOneMap", (Transform)null, false);
+            EveryOneMap = Build.Obj("EveryOneMap", null, false);
             var em = EveryOneMapManager = EveryOneMap.AddComponent<EveryOneMapManager>();
 
             // previews of the listed maps
@@ -31,10 +31,10 @@ namespace Play
             create.colorData = ColorData;
 
             // the list: locked by the loading cover
-            var canvasObj = ScreenCanvas("Canvas", EveryOneMap);
+            var canvasObj = Build.ScreenCanvas("Canvas", EveryOneMap);
             var group = canvasObj.AddComponent<CanvasGroup>();
             var canvas = EveryOneMapCanvas = canvasObj.AddComponent<CanvasGroupController>();
-            LocText("Title", canvasObj, TextData.TextType.everyone_maps);
+            Build.LocText("Title", canvasObj, TextData.TextType.everyone_maps);
 
             var page1 = Build.UI("Page1", canvasObj);
             var page2 = Build.UI("Page2", canvasObj);
@@ -52,57 +52,43 @@ namespace Play
             var sort = Build.Button("SortButton", canvasObj, "", em.changeSortMode);
             var sortText = sort.transform.Find("Text").GetComponent<Text>();
 
-            var idInput = InputField("IdInput", canvasObj);
+            var idInput = Build.InputField("IdInput", canvasObj);
             idInput.onEndEdit.AddListener(em.searchStage);
 
             // the editor's own-map list: a new map
-            var newMap = LocButton("NewMapButton", canvasObj, TextData.TextType.text_create_map, null);
-            var mode = newMap.gameObject.AddComponent<ChangeGameModeButton>();
-            mode.game_mode = GameManager.GameMode.map_editor;
-            newMap.onClick.AddListener(mode.OnButton);
-            var toEditor = newMap.gameObject.AddComponent<ChangeSceneButton>();
-            toEditor.CloseObject = EveryOneMap;
-            toEditor.fade = Fade;
-            newMap.onClick.AddListener(toEditor.OnButton);
+            var newMap = Build.LocButton("NewMapButton", canvasObj, TextData.TextType.text_create_map, null);
+            SceneChange(newMap, EveryOneMap, MapEditor, GameManager.GameMode.map_editor);
 
             var next = Build.Button("NextPage", canvasObj, ">", em.NextButton);
             var prev = Build.Button("PrevPage", canvasObj, "<", em.PrevButton);
             Build.Button("MapsBackTitle", canvasObj, "Title", GameManager.backTitle);
 
             // windows over the list (not locked by the loading cover)
-            var windows = ScreenCanvas("WindowCanvas", EveryOneMap);
+            var windows = Build.ScreenCanvas("WindowCanvas", EveryOneMap);
 
-            var loading = Build.UI("Loading", windows, false);
-            var black = Build.Image("Black", loading).gameObject;
-            black.SetActive(false);
-            var lm = loading.AddComponent<LoadingManager>();
-            lm.canvas = new CanvasGroup[] { group };
-            lm.black = black;
+            var loading = Build.Loading("Loading", windows, group);
 
-            var policyText = Window("PrivacyPolicyWindow", windows);
+            var policyText = Build.Window("PrivacyPolicyWindow", windows);
             var pp = policyText.AddComponent<PrivacyPolicy>();
             pp.Japanese = Build.Text("Japanese", policyText, "プライバシーポリシー").gameObject;
             pp.English = Build.Text("English", policyText, "Privacy Policy").gameObject;
-            CloseOn(Build.Button("ClosePolicyText", policyText, "Close", null), policyText);
+            Build.CloseOn(Build.Button("ClosePolicyText", policyText, "Close", null), policyText);
 
-            var policy = Window("PolicyWindow", windows);
-            LocText("Title", policy, TextData.TextType.text_check_policy_title);
-            LocText("Text", policy, TextData.TextType.text_conf_policy);
-            var read = LocButton("ReadPolicy", policy, TextData.TextType.text_read_policy, null);
-            var open = read.gameObject.AddComponent<OpenButton>();
-            open.OpenObject = policyText;
-            read.onClick.AddListener(open.onButton);
-            var agree = LocButton("AgreePolicy", policy, TextData.TextType.text_agree_policy, em.agreePolicy);
-            CloseOn(agree, policy);
-            var disagree = LocButton("DisagreePolicy", policy, TextData.TextType.text_disagree_policy, GameManager.backTitle);
-            CloseOn(disagree, policy);
+            var policy = Build.Window("PolicyWindow", windows);
+            Build.LocText("Title", policy, TextData.TextType.text_check_policy_title);
+            Build.LocText("Text", policy, TextData.TextType.text_conf_policy);
+            Build.OpenOn(Build.LocButton("ReadPolicy", policy, TextData.TextType.text_read_policy, null), policyText);
+            var agree = Build.LocButton("AgreePolicy", policy, TextData.TextType.text_agree_policy, em.agreePolicy);
+            Build.CloseOn(agree, policy);
+            var disagree = Build.LocButton("DisagreePolicy", policy, TextData.TextType.text_disagree_policy, GameManager.backTitle);
+            Build.CloseOn(disagree, policy);
 
             // the server error window: over every screen (upload, list, like)
-            var err = ErrorWindow = Window("ErrorWindow", Canvas);
-            LocText("Title", err, TextData.TextType.text_error_communication_title);
-            LocText("Text", err, TextData.TextType.text_error_communication_notice);
-            CloseOn(Build.Button("Retry", err, "Retry", DB.Retry), err);
-            CloseOn(Build.Button("ErrorBackTitle", err, "Title", GameManager.backTitle), err);
+            var err = ErrorWindow = Build.Window("ErrorWindow", Canvas);
+            Build.LocText("Title", err, TextData.TextType.text_error_communication_title);
+            Build.LocText("Text", err, TextData.TextType.text_error_communication_notice);
+            Build.CloseOn(Build.Button("Retry", err, "Retry", DB.Retry), err);
+            Build.CloseOn(Build.Button("ErrorBackTitle", err, "Title", GameManager.backTitle), err);
 
             em.map_create_manager = create;
             em.db_manager = DB;
@@ -121,13 +107,8 @@ namespace Play
             em.title_bgm = TitleBgm;
             em.nextButton = next.gameObject;
             em.prevButton = prev.gameObject;
-        }
-
-        void LinkOnline()
-        {
-            EveryOneMapManager.CoinObject = CoinObject;
-            EveryOneMapManager.stage_detail = StageDetail.GetComponent<StageDetailManager>();
-            EveryOneMapManager.MapEdtor.GetComponent<ChangeSceneButton>().OpenObject = MapEditor;
+            em.CoinObject = CoinObject;
+            em.stage_detail = StageDetailManager;
         }
     }
 }

@@ -17,13 +17,10 @@ namespace Play
     //   Canvas                  CanvasGroupController: name, stars, boost skills, coins, play, back, reward ad
     public partial class World
     {
-        public TitleManager TitleManager;
         public GameObject OptionWindow;
         public StageSelectManager StageSelectManager;
         public CanvasGroupController StageSelectCanvas;
-        public SelectStageButton[] StageButtons;
         public StageDetailManager StageDetailManager;
-        public CanvasGroupController StageDetailCanvas;
 
         ChangeSceneButton titleToStages, titleToMaps, titleToEditor;
         BackStageSelectButton detailBackLocal, detailBackOnline;
@@ -38,7 +35,7 @@ namespace Play
         /// <summary>A button that also plays the button sound, as the menu buttons did.</summary>
         Button MenuButton(string name, GameObject parent, TextData.TextType type, UnityAction onClick)
         {
-            var b = LocButton(name, parent, type, onClick);
+            var b = Build.LocButton(name, parent, type, onClick);
             b.onClick.AddListener(GameManager.OnButtonSE);
             return b;
         }
@@ -54,14 +51,11 @@ namespace Play
         static void At(GameObject g, float x, float y) { g.transform.localPosition = new Vector3(x, y, 0f); }
 
         /// <summary>Sets the game mode, then fades from one screen to another (the scenes' pair of components).</summary>
-        ChangeSceneButton SceneChange(Button b, GameObject close, GameObject open, GameManager.GameMode? mode)
+        ChangeSceneButton SceneChange(Button b, GameObject close, GameObject open, GameManager.GameMode mode)
         {
-            if (mode.HasValue)
-            {
-                var m = b.gameObject.AddComponent<ChangeGameModeButton>();
-                m.game_mode = mode.Value;
-                b.onClick.AddListener(m.OnButton);
-            }
+            var m = b.gameObject.AddComponent<ChangeGameModeButton>();
+            m.game_mode = mode;
+            b.onClick.AddListener(m.OnButton);
             var c = b.gameObject.AddComponent<ChangeSceneButton>();
             c.CloseObject = close;
             c.OpenObject = open;
@@ -70,33 +64,26 @@ namespace Play
             return c;
         }
 
-        static void OpenOn(Button b, GameObject window)
-        {
-            var o = b.gameObject.AddComponent<OpenButton>();
-            o.OpenObject = window;
-            b.onClick.AddListener(o.onButton);
-        }
-
         /// <summary>The review request: thanks, a plea for stars, review (opens the store page) or not.</summary>
         GameObject ReviewWindow(GameObject parent)
         {
-            var w = Window("ReviewWindow", parent);
-            LocText("Thanks", w, TextData.TextType.text_thanks);
-            LocText("Text", w, TextData.TextType.text_review);
-            var review = LocButton("Review", w, TextData.TextType.button_review, GameManager.goReview);
+            var w = Build.Window("ReviewWindow", parent);
+            Build.LocText("Thanks", w, TextData.TextType.text_thanks);
+            Build.LocText("Text", w, TextData.TextType.text_review);
+            var review = Build.LocButton("Review", w, TextData.TextType.button_review, GameManager.goReview);
             At(review, -120, -120);
-            CloseOn(review, w);
-            var no = LocButton("NoReview", w, TextData.TextType.button_no_review, null);
+            Build.CloseOn(review, w);
+            var no = Build.LocButton("NoReview", w, TextData.TextType.button_no_review, null);
             At(no, 120, -120);
-            CloseOn(no, w);
+            Build.CloseOn(no, w);
             return w;
         }
 
         // ------------------------------------------------------------------ title
         void BuildTitleScreen()
         {
-            Title = Build.Obj("Title", (Transform)null);
-            var canvas = ScreenCanvas("Canvas", Title);
+            Title = Build.Obj("Title", null);
+            var canvas = Build.ScreenCanvas("Canvas", Title);
 
             var logo = Build.Image("TitleLogo", canvas);
             At(logo, 0, 250);
@@ -124,19 +111,19 @@ namespace Play
             titleToMaps = SceneChange(maps, Title, null, GameManager.GameMode.everyone_map);
             titleToEditor = SceneChange(editor, Title, null, GameManager.GameMode.map_editor);
 
-            var windows = ScreenCanvas("WindowCanvas", Title);
+            var windows = Build.ScreenCanvas("WindowCanvas", Title);
 
             // before the first clear
-            var start = Window("GameStartWindow", windows);
-            LocText("Text", start, TextData.TextType.text_game_start);
+            var start = Build.Window("GameStartWindow", windows);
+            Build.LocText("Text", start, TextData.TextType.text_game_start);
             var startOk = Build.Button("GameStartOK", start, "OK", null);
             At(startOk, 0, -120);
-            CloseOn(startOk, start);
+            Build.CloseOn(startOk, start);
 
             // options: difficulty, music and sound volume, the privacy policy
-            var ow = OptionWindow = Window("OptionWindow", windows);
+            var ow = OptionWindow = Build.Window("OptionWindow", windows);
             ow.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 700);
-            At(LocText("Title", ow, TextData.TextType.Option), 0, 300);
+            At(Build.LocText("Title", ow, TextData.TextType.Option), 0, 300);
 
             At(Build.Text("DifficultyLabel", ow, "Difficulty"), 0, 210);
             var diff = Build.UI("Difficulty", ow);
@@ -163,37 +150,37 @@ namespace Play
             VolumeSlider(ow, "Music", "BGM", GameManager.BGM_Source, 50);
             VolumeSlider(ow, "Sound", "SE", GameManager.SE_Source, -60);
 
-            var policyWindow = Window("PrivacyPolicyWindow", windows);
+            var policyWindow = Build.Window("PrivacyPolicyWindow", windows);
             policyWindow.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 800);
             var pp = policyWindow.AddComponent<PrivacyPolicy>();
             pp.Japanese = Build.Text("Japanese", policyWindow, "プライバシーポリシー").gameObject;
             pp.English = Build.Text("English", policyWindow, "Privacy Policy").gameObject;
             var ppClose = Build.Button("PrivacyPolicyClose", policyWindow, "Close", null);
             At(ppClose, 0, -340);
-            CloseOn(ppClose, policyWindow);
+            Build.CloseOn(ppClose, policyWindow);
 
             var policyButton = MenuButton("PrivacyPolicyButton", ow, TextData.TextType.PrivacyPolicy, null);
             At(policyButton, 0, -170);
-            OpenOn(policyButton, policyWindow);
+            Build.OpenOn(policyButton, policyWindow);
 
             // closing the options keeps the chosen difficulty and volumes
             var optionClose = PlainButton("OptionClose", ow, "Close", GameManager.saveData);
             At(optionClose, 0, -290);
-            CloseOn(optionClose, ow);
-            OpenOn(option, ow);
+            Build.CloseOn(optionClose, ow);
+            Build.OpenOn(option, ow);
 
-            var cw = Window("CreditWindow", windows);
+            var cw = Build.Window("CreditWindow", windows);
             cw.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 700);
-            At(LocText("Title", cw, TextData.TextType.credit), 0, 300);
+            At(Build.LocText("Title", cw, TextData.TextType.credit), 0, 300);
             Build.Text("Text", cw, "ObmeBex");
             var creditClose = PlainButton("CreditClose", cw, "Close", null);
             At(creditClose, 0, -290);
-            CloseOn(creditClose, cw);
-            OpenOn(credit, cw);
+            Build.CloseOn(creditClose, cw);
+            Build.OpenOn(credit, cw);
 
-            OpenOn(review, ReviewWindow(windows));
+            Build.OpenOn(review, ReviewWindow(windows));
 
-            var tm = TitleManager = Title.AddComponent<TitleManager>();
+            var tm = Title.AddComponent<TitleManager>();
             tm.CoinObject = CoinObject;
             tm.game_manager = GameManager;
             tm.title_bgm = TitleBgm;
@@ -219,12 +206,12 @@ namespace Play
         // ------------------------------------------------------------------ stage select
         void BuildStageSelect()
         {
-            StageSelect = Build.Obj("StageSelect", (Transform)null, false);
+            StageSelect = Build.Obj("StageSelect", null, false);
 
-            var canvas = ScreenCanvas("Canvas", StageSelect);
+            var canvas = Build.ScreenCanvas("Canvas", StageSelect);
             var group = canvas.AddComponent<CanvasGroup>();
             StageSelectCanvas = canvas.AddComponent<CanvasGroupController>();
-            At(LocText("Title", canvas, TextData.TextType.select_stage), 0, 400);
+            At(Build.LocText("Title", canvas, TextData.TextType.select_stage), 0, 400);
 
             var page1 = Build.UI("Page1", canvas);
             page1.AddComponent<CanvasGroup>();
@@ -232,7 +219,6 @@ namespace Play
             page2.AddComponent<CanvasGroup>();
             At(page2, 640, 0);
 
-            StageButtons = new SelectStageButton[20];
             for (int i = 0; i < 20; i++)
             {
                 var page = i < 10 ? page1 : page2;
@@ -251,7 +237,6 @@ namespace Play
                 At(Build.Image("Easy", stars), -36, 0);
                 At(Build.Image("Normal", stars), 0, 0);
                 At(Build.Image("Hard", stars), 36, 0);
-                StageButtons[i] = ssb;
             }
 
             var sm = StageSelectManager = StageSelect.AddComponent<StageSelectManager>();
@@ -263,12 +248,12 @@ namespace Play
             At(back, 0, -420);
             SceneChange(back, StageSelect, Title, GameManager.GameMode.title);
 
-            var windows = ScreenCanvas("WindowCanvas", StageSelect);
-            var unlock = Window("OpenMapEditorWindow", windows);
-            LocText("Text", unlock, TextData.TextType.text_open_map_editor);
+            var windows = Build.ScreenCanvas("WindowCanvas", StageSelect);
+            var unlock = Build.Window("OpenMapEditorWindow", windows);
+            Build.LocText("Text", unlock, TextData.TextType.text_open_map_editor);
             var unlockOk = Build.Button("OpenMapEditorOK", unlock, "OK", null);
             At(unlockOk, 0, -120);
-            CloseOn(unlockOk, unlock);
+            Build.CloseOn(unlockOk, unlock);
             var review = ReviewWindow(windows);
 
             sm.canvas = group;
@@ -286,7 +271,7 @@ namespace Play
         // ------------------------------------------------------------------ stage detail
         void BuildStageDetail()
         {
-            StageDetail = Build.Obj("StageDetail", (Transform)null, false);
+            StageDetail = Build.Obj("StageDetail", null, false);
 
             var data = Build.Obj("StageData", StageDetail, false);
             var frame = Build.Obj("MapFrame", data);
@@ -294,9 +279,9 @@ namespace Play
             frameRenderer.sprite = Build.BlankSprite("map_window", 600, 800);
             frameRenderer.sortingLayerName = "BackGround";
 
-            var canvas = ScreenCanvas("Canvas", StageDetail);
+            var canvas = Build.ScreenCanvas("Canvas", StageDetail);
             canvas.AddComponent<CanvasGroup>().alpha = 0f;
-            StageDetailCanvas = canvas.AddComponent<CanvasGroupController>();
+            var detailCanvas = canvas.AddComponent<CanvasGroupController>();
             canvas.SetActive(false);
 
             var sd = StageDetailManager = StageDetail.AddComponent<StageDetailManager>();
@@ -358,13 +343,13 @@ namespace Play
             At(coinIcon, -40, -250);
             var useCoin = Build.Text("UseCoin", canvas, "×   0");
             At(useCoin, 30, -250);
-            var coinError = LocText("CoinError", canvas, TextData.TextType.text_coin_shortage);
+            var coinError = Build.LocText("CoinError", canvas, TextData.TextType.text_coin_shortage);
             At(coinError, 0, -290);
 
             var play = PlainButton("PlayButton", canvas, "Play", sd.playStage);
             At(play, 120, -380);
 
-            var ad = LocButton("AdButton", canvas, TextData.TextType.text_ad_view, sd.OnRewardAds);
+            var ad = Build.LocButton("AdButton", canvas, TextData.TextType.text_ad_view, sd.OnRewardAds);
             At(ad, 220, -250);
 
             sd.spriteData = SpriteData;
@@ -382,10 +367,10 @@ namespace Play
             sd.ad_button = ad.gameObject;
 
             detailBackLocal.stage_canvas = StageSelectCanvas;
-            detailBackLocal.detail_canvas = StageDetailCanvas;
+            detailBackLocal.detail_canvas = detailCanvas;
             detailBackLocal.stage_data = data;
             detailBackLocal.CoinObject = CoinObject;
-            detailBackOnline.detail_canvas = StageDetailCanvas;
+            detailBackOnline.detail_canvas = detailCanvas;
             detailBackOnline.stage_data = data;
             detailBackOnline.CoinObject = CoinObject;
         }

@@ -13,7 +13,6 @@ namespace Play
         public Camera Camera;
         public GameObject Canvas;
         public GameManager GameManager;
-        public TextData TextData;
         public SpriteData SpriteData;
         public MapChipMasterData MapChipMaster;
         public ColorData ColorData;
@@ -42,8 +41,6 @@ namespace Play
             world.LinkCommon();
             world.LinkTitle();
             world.LinkBattle();
-            world.LinkEditor();
-            world.LinkOnline();
             EngineLoop.EndLoading();
             return world;
         }

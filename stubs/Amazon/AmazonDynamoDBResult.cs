@@ -6,7 +6,7 @@ namespace Amazon.DynamoDBv2
 {
     public class AmazonDynamoDBResult
     {
-        public Exception Exception { get; internal set; }
+        public Exception Exception { get; }
 
         public AmazonDynamoDBResult(Exception exception)
         {
@@ -16,7 +16,7 @@ namespace Amazon.DynamoDBv2
 
     public class AmazonDynamoDBResult<T> : AmazonDynamoDBResult
     {
-        public T Result { get; internal set; }
+        public T Result { get; }
 
         public AmazonDynamoDBResult(T result, Exception exception) : base(exception)
         {

@@ -8,13 +8,11 @@ namespace Amazon.Runtime
         where TRequest : AmazonWebServiceRequest
         where TResponse : AmazonWebServiceResponse
     {
-        public TRequest Request { get; internal set; }
-        public TResponse Response { get; internal set; }
-        public Exception Exception { get; internal set; }
+        public TResponse Response { get; }
+        public Exception Exception { get; }
 
-        public AmazonServiceResult(TRequest request, TResponse response, Exception exception)
+        public AmazonServiceResult(TResponse response, Exception exception)
         {
-            Request = request;
             Response = response;
             Exception = exception;
         }

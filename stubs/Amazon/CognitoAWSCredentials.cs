@@ -9,7 +9,6 @@ namespace Amazon.CognitoIdentity
         public CognitoAWSCredentials(string identityPoolId, RegionEndpoint region)
             : base("LOCALACCESSKEY", "LOCALSECRETKEY")
         {
-            Amazon.AWSConfigs.InitializeCollections = true;
         }
     }
 }

@@ -17,40 +17,27 @@ namespace Amazon.DynamoDBv2
         // Counts engine resets: a call that ends after a reset belongs to the old world, so its
         // callback is dropped and it no longer counts as the loop's background operation.
         private static int generation;
-        private static bool hooked;
 
-        private static void Forget()
+        // The loop keeps its subscribers across resets, so this is added once.
+        static BackgroundCall()
         {
-            EngineLoop.Resetting -= Forget;
-            hooked = false;
-            Interlocked.Increment(ref generation);
+            EngineLoop.Resetting += () => Interlocked.Increment(ref generation);
         }
 
         // Starts the call on this thread, and posts done(task, exception) to the loop thread
         // when it ends.
         internal static void Run<TTask>(Func<TTask> start, Action<TTask, Exception> done) where TTask : Task
         {
-            if (!hooked)
-            {
-                hooked = true;
-                EngineLoop.Resetting += Forget;
-            }
             int mine = Volatile.Read(ref generation);
             EngineLoop.BeginBackground();
-            TTask task = null;
-            Exception startError = null;
+            TTask task;
             try
             {
                 task = start();
             }
             catch (Exception e)
             {
-                startError = e;
-            }
-            if (task == null)
-            {
-                Exception error = startError ?? new InvalidOperationException("the call did not start");
-                EngineLoop.Post(() => done(null, error));
+                EngineLoop.Post(() => done(null, e));
                 EngineLoop.EndBackground();
                 return;
             }
@@ -96,7 +83,7 @@ namespace Amazon.DynamoDBv2
                 if (callback != null)
                 {
                     callback(new AmazonServiceResult<UpdateItemRequest, UpdateItemResponse>(
-                        request, error == null ? task.Result : null, error));
+                        error == null ? task.Result : null, error));
                 }
             });
         }
@@ -109,7 +96,7 @@ namespace Amazon.DynamoDBv2
                 if (callback != null)
                 {
                     callback(new AmazonServiceResult<QueryRequest, QueryResponse>(
-                        request, error == null ? task.Result : null, error));
+                        error == null ? task.Result : null, error));
                 }
             });
         }

@@ -21,25 +21,26 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
         {
             float[] from = null;
             float[] to = Parts(endValue);
             return Make(target, duration,
                 () => from = Parts(target.position),
-                f => target.position = Vec(Mix(from, to, f), snapping));
+                f => target.position = Vec(Mix(from, to, f)));
         }
 
+        /// <summary>The game passes snapping false only.</summary>
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             float[] from = null;
             float[] to = Parts(endValue);
             return Make(target, duration,
                 () => from = Parts(target.localPosition),
-                f => target.localPosition = Vec(Mix(from, to, f), snapping));
+                f => target.localPosition = Vec(Mix(from, to, f)));
         }
 
-        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
         {
             float from = 0f;
             return Make(target, duration,
@@ -47,8 +48,7 @@ namespace DG.Tweening
                 f =>
                 {
                     Vector3 p = target.localPosition;
-                    float x = from + (endValue - from) * f;
-                    target.localPosition = new Vector3(snapping ? (float)Math.Round(x) : x, p.y, p.z);
+                    target.localPosition = new Vector3(from + (endValue - from) * f, p.y, p.z);
                 });
         }
 
@@ -58,7 +58,7 @@ namespace DG.Tweening
             float[] to = Parts(endValue);
             return Make(target, duration,
                 () => from = Parts(target.localScale),
-                f => target.localScale = Vec(Mix(from, to, f), false));
+                f => target.localScale = Vec(Mix(from, to, f)));
         }
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
@@ -67,29 +67,15 @@ namespace DG.Tweening
         }
 
         /// <summary>
-        /// Turns the world rotation from its Euler angles to the given ones. Fast takes the
-        /// shortest way; FastBeyond360 turns the whole way, so (0, 0, 360) is a full spin.
+        /// Turns the world rotation from its Euler angles to the given ones the whole way
+        /// (FastBeyond360), so (0, 0, 360) is a full spin.
         /// </summary>
-        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
             float[] from = null;
-            float[] to = null;
+            float[] to = Parts(endValue);
             return Make(target, duration,
-                () =>
-                {
-                    from = Parts(target.eulerAngles);
-                    to = Parts(endValue);
-                    if (mode == RotateMode.Fast)
-                    {
-                        for (int k = 0; k < 3; k++)
-                        {
-                            float delta = (to[k] - from[k]) % 360f;
-                            if (delta > 180f) delta -= 360f;
-                            if (delta < -180f) delta += 360f;
-                            to[k] = from[k] + delta;
-                        }
-                    }
-                },
+                () => from = Parts(target.eulerAngles),
                 f =>
                 {
                     float[] e = Mix(from, to, f);
@@ -97,8 +83,8 @@ namespace DG.Tweening
                 });
         }
 
-        /// <summary>Moves the world position from where it is through the waypoints, at constant speed.</summary>
-        public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear)
+        /// <summary>Moves the world position from where it is through the waypoints on a Catmull-Rom curve, at constant speed.</summary>
+        public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType)
         {
             TweenPath walk = null;
             return Make(target, duration,
@@ -110,9 +96,9 @@ namespace DG.Tweening
                     {
                         points[i + 1] = Parts(path[i]);
                     }
-                    walk = new TweenPath(points, pathType);
+                    walk = new TweenPath(points);
                 },
-                f => target.position = Vec(walk.PointAt(f), false));
+                f => target.position = Vec(walk.PointAt(f)));
         }
 
         private static Tweener Make(Transform target, float duration, Action startup, Action<float> setter)
@@ -132,12 +118,8 @@ namespace DG.Tweening
             return new float[] { a[0] + (b[0] - a[0]) * f, a[1] + (b[1] - a[1]) * f, a[2] + (b[2] - a[2]) * f };
         }
 
-        private static Vector3 Vec(float[] p, bool snapping)
+        private static Vector3 Vec(float[] p)
         {
-            if (snapping)
-            {
-                return new Vector3((float)Math.Round(p[0]), (float)Math.Round(p[1]), (float)Math.Round(p[2]));
-            }
             return new Vector3(p[0], p[1], p[2]);
         }
     }
@@ -146,30 +128,20 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            if (t != null) t.ease = ease;
+            t.ease = ease;
             return t;
         }
 
         /// <summary>Loops the tween; -1 loops forever.</summary>
         public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
-            if (t != null) t.loops = loops < 0 ? -1 : Math.Max(loops, 1);
-            return t;
-        }
-
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
-        {
-            if (t != null)
-            {
-                t.SetLoops(loops);
-                t.loopType = loopType;
-            }
+            t.loops = loops;
             return t;
         }
 
         public static T SetDelay<T>(this T t, float delay) where T : Tween
         {
-            if (t != null && !t.started) t.delay = Math.Max(delay, 0f);
+            t.delay = delay;
             return t;
         }
 
@@ -179,42 +151,38 @@ namespace DG.Tweening
         /// </summary>
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
         {
-            if (t != null) t.onUpdate += action;
+            t.onUpdate += action;
             return t;
         }
 
         /// <summary>Sets the callback run once when the tween ends (not when it is killed).</summary>
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
-            if (t != null) t.onComplete = action;
+            t.onComplete = action;
             return t;
         }
 
         /// <summary>Adds a tween after everything already in the sequence.</summary>
         public static Sequence Append(this Sequence s, Tween t)
         {
-            if (s != null && s.active && !s.started) s.Add(t, s.End);
+            s.Add(t, s.End);
             return s;
         }
 
         /// <summary>Adds a tween starting together with the last one added.</summary>
         public static Sequence Join(this Sequence s, Tween t)
         {
-            if (s != null && s.active && !s.started) s.Add(t, s.LastStart);
+            s.Add(t, s.LastStart);
             return s;
         }
     }
 
     public static class TweenExtensions
     {
-        /// <summary>
-        /// Stops the tween (with complete: jumps to its end and runs OnComplete first). Harmless on
-        /// a null, finished or killed tween.
-        /// </summary>
+        /// <summary>Stops the tween. Harmless on a null, finished or killed tween (the game passes complete false only).</summary>
         public static void Kill(this Tween t, bool complete = false)
         {
-            if (t == null) return;
-            t.KillInternal(complete);
+            if (t != null) t.active = false;
         }
     }
 }

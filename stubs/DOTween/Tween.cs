@@ -1,6 +1,6 @@
 // A small replacement for DOTween (DG.Tweening), written for this project: tweens that really run
 // frame by frame on the headless engine's loop (EngineLoop.Tweens, scaled time, so they pause at
-// Time.timeScale 0). Only what the game scripts use: Tweener/Sequence, eases, loops, delay,
+// Time.timeScale 0). Only what the game scripts use: Tweener/Sequence, eases, endless loops, delay,
 // OnUpdate/OnComplete, Kill, Append/Join, and a tween's own timeScale (negative: backwards).
 using System;
 using System.Collections.Generic;
@@ -13,32 +13,19 @@ namespace DG.Tweening
     public enum Ease
     {
         Linear,
-        InQuad,
         OutQuad,
-        InOutQuad,
-        InCubic,
         OutCubic,
-        InOutCubic,
         InBack,
-        OutBack,
-        InOutBack
-    }
-
-    public enum LoopType
-    {
-        Restart,
-        Yoyo
+        OutBack
     }
 
     public enum RotateMode
     {
-        Fast,
         FastBeyond360
     }
 
     public enum PathType
     {
-        Linear,
         CatmullRom
     }
 
@@ -50,13 +37,11 @@ namespace DG.Tweening
 
         internal float delay;
         internal int loops = 1;                 // -1: forever
-        internal LoopType loopType = LoopType.Restart;
         internal Ease ease = Ease.OutQuad;      // DOTween's default ease
         internal TweenCallback onUpdate;
         internal TweenCallback onComplete;
         internal bool active = true;            // false once killed or completed
         internal bool started;                  // start values taken (after the delay)
-        internal bool completed;
         internal bool inSequence;               // driven by its sequence, not by the manager
         internal float elapsed;                 // time since the tween began, delay included
 
@@ -76,7 +61,7 @@ namespace DG.Tweening
         internal abstract void Startup();
 
         /// <summary>Sets the animated values for the loop's position (0..Duration).</summary>
-        internal abstract void Apply(float position, int loop);
+        internal abstract void Apply(float position);
 
         /// <summary>Moves to the given time (delay included) and runs the callbacks.</summary>
         internal void Goto(float time)
@@ -96,34 +81,15 @@ namespace DG.Tweening
             }
             float t = time - delay;
             float d = Duration;
-            bool done;
-            int loop;
-            float pos;
-            if (d <= 0f)
+            bool done = d <= 0f || (loops >= 0 && t >= d * loops);
+            if (done)
             {
-                done = true;
-                loop = loops < 0 ? 0 : loops - 1;
-                pos = d;
-            }
-            else if (loops >= 0 && t >= d * loops)
-            {
-                done = true;
-                loop = loops - 1;
-                pos = d;
+                Apply(d);
             }
             else
             {
-                done = false;
-                loop = (int)Math.Floor(t / d);
-                pos = t - loop * d;
-            }
-            if (loopType == LoopType.Yoyo && loop % 2 == 1)
-            {
-                Apply(d - pos, loop);
-            }
-            else
-            {
-                Apply(pos, loop);
+                int loop = (int)Math.Floor(t / d);
+                Apply(t - loop * d);
             }
             if (onUpdate != null)
             {
@@ -132,35 +98,12 @@ namespace DG.Tweening
             if (!active) return;          // killed by its own update callback
             if (done)
             {
-                Complete();
-            }
-        }
-
-        internal void Complete()
-        {
-            if (completed) return;
-            completed = true;
-            active = false;
-            if (onComplete != null)
-            {
-                TweenManager.Call(onComplete);
-            }
-        }
-
-        internal virtual void KillInternal(bool complete)
-        {
-            if (!active) return;
-            if (complete)
-            {
-                if (!started)
+                active = false;
+                if (onComplete != null)
                 {
-                    started = true;
-                    Startup();
+                    TweenManager.Call(onComplete);
                 }
-                Goto(FullDuration < float.PositiveInfinity ? FullDuration : elapsed);
-                if (active) Complete();
             }
-            active = false;
         }
     }
 
@@ -195,14 +138,14 @@ namespace DG.Tweening
             startup();
         }
 
-        internal override void Apply(float position, int loop)
+        internal override void Apply(float position)
         {
             float x = duration <= 0f ? 1f : position / duration;
             setter(EaseCurve.Evaluate(ease, x));
         }
     }
 
-    /// <summary>Tweens played one after another (Append) or together (Join).</summary>
+    /// <summary>Tweens played one after another (Append) or together (Join); not eased itself.</summary>
     public sealed class Sequence : Tween
     {
         private struct Item
@@ -217,7 +160,6 @@ namespace DG.Tweening
 
         internal Sequence()
         {
-            ease = Ease.Linear;
         }
 
         internal override float Duration
@@ -236,7 +178,6 @@ namespace DG.Tweening
 
         internal void Add(Tween tween, float start)
         {
-            if (tween == null || tween.inSequence) return;
             tween.inSequence = true;
             lastStart = start;
             items.Add(new Item { start = start, tween = tween });
@@ -253,26 +194,14 @@ namespace DG.Tweening
             get { return lastStart; }
         }
 
-        internal override void Apply(float position, int loop)
+        internal override void Apply(float position)
         {
-            float x = duration <= 0f ? 1f : position / duration;
-            float at = EaseCurve.Evaluate(ease, x) * duration;
             for (int i = 0; i < items.Count; i++)
             {
                 if (!active) return;
                 Item item = items[i];
-                if (at < item.start || !item.tween.active) continue;
-                item.tween.Goto(Math.Min(at - item.start, item.tween.FullDuration));
-            }
-        }
-
-        internal override void KillInternal(bool complete)
-        {
-            if (!active) return;
-            base.KillInternal(complete);
-            for (int i = 0; i < items.Count; i++)
-            {
-                items[i].tween.active = false;
+                if (position < item.start || !item.tween.active) continue;
+                item.tween.Goto(Math.Min(position - item.start, item.tween.FullDuration));
             }
         }
     }

@@ -10,35 +10,18 @@ namespace DG.Tweening.Core
     internal static class TweenManager
     {
         private static readonly List<Tween> tweens = new List<Tween>();
-        private static bool hooked;
+
+        // The loop keeps its subscribers across resets, so they are added once.
+        static TweenManager()
+        {
+            EngineLoop.Tweens += Update;
+            EngineLoop.Resetting += tweens.Clear;
+        }
 
         /// <summary>Starts tracking a new top-level tween; it first moves on the next update.</summary>
         internal static void Add(Tween tween)
         {
-            Hook();
             tweens.Add(tween);
-        }
-
-        // Subscribes to the loop. Undone on reset, so a reset that also drops the loop's
-        // subscribers cannot leave the tweens unhooked or hooked twice.
-        private static void Hook()
-        {
-            if (hooked) return;
-            hooked = true;
-            EngineLoop.Tweens += Update;
-            EngineLoop.Resetting += Clear;
-        }
-
-        private static void Clear()
-        {
-            EngineLoop.Tweens -= Update;
-            EngineLoop.Resetting -= Clear;
-            hooked = false;
-            foreach (Tween t in tweens)
-            {
-                t.active = false;
-            }
-            tweens.Clear();
         }
 
         private static void Update(float deltaTime)
@@ -65,11 +48,7 @@ namespace DG.Tweening.Core
             }
             catch (Exception e)
             {
-                Action<string> log = EngineLoop.Log;
-                if (log != null)
-                {
-                    log("[error] " + e.GetType().Name + ": " + e.Message + " (in a tween callback)");
-                }
+                EngineLoop.Log("[error] " + e.GetType().Name + ": " + e.Message + " (in a tween callback)");
             }
         }
     }

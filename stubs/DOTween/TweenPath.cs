@@ -1,5 +1,5 @@
-// Part of the small DOTween replacement written for this project: a path through waypoints
-// (straight lines or a Catmull-Rom curve), walked at constant speed as DOTween does.
+// Part of the small DOTween replacement written for this project: a Catmull-Rom path through
+// waypoints, walked at constant speed as DOTween does.
 using System;
 using System.Collections.Generic;
 
@@ -13,18 +13,12 @@ namespace DG.Tweening.Plugins.Core.PathCore
         private readonly List<float> lengths = new List<float>();      // length walked up to each point
 
         /// <summary>Builds the path from its start through the waypoints.</summary>
-        internal TweenPath(float[][] waypoints, PathType type)
+        internal TweenPath(float[][] waypoints)
         {
             int n = waypoints.Length;
-            if (n == 0) return;
             points.Add(waypoints[0]);
             for (int i = 0; i + 1 < n; i++)
             {
-                if (type == PathType.Linear)
-                {
-                    points.Add(waypoints[i + 1]);
-                    continue;
-                }
                 float[] p0 = waypoints[i == 0 ? 0 : i - 1];
                 float[] p1 = waypoints[i];
                 float[] p2 = waypoints[i + 1];
@@ -46,7 +40,6 @@ namespace DG.Tweening.Plugins.Core.PathCore
         /// <summary>The point at the share (0..1) of the path's length.</summary>
         internal float[] PointAt(float share)
         {
-            if (points.Count == 0) return new float[3];
             float total = lengths[lengths.Count - 1];
             if (share <= 0f || total <= 0f) return share >= 1f ? points[points.Count - 1] : points[0];
             if (share >= 1f) return points[points.Count - 1];

@@ -12,7 +12,12 @@ using UnityEngine;
 public class ES2
 {
     private static readonly Dictionary<string, int> announced = new Dictionary<string, int>();
-    private static bool hooked;
+
+    // The loop keeps its subscribers across resets, so this is added once.
+    static ES2()
+    {
+        EngineLoop.Resetting += announced.Clear;
+    }
 
     public static void Save<T>(T param, string path)
     {
@@ -55,19 +60,13 @@ public class ES2
         return ReadFile(full).ContainsKey(tag);
     }
 
-    /// <summary>Without a tag: deletes the file. With one: removes that tag from the file.</summary>
+    /// <summary>Removes the tag from the file.</summary>
     public static void Delete(string path)
     {
         string file, tag;
         Parse(path, out file, out tag);
         string full = FullPath(file);
         if (!File.Exists(full)) return;
-        if (tag == null)
-        {
-            File.Delete(full);
-            Announce(file);
-            return;
-        }
         JsonObject data = ReadFile(full);
         if (data.Remove(tag))
         {
@@ -82,7 +81,7 @@ public class ES2
         Parse(path, out file, out tag);
         string full = FullPath(file);
         JsonObject data = File.Exists(full) ? ReadFile(full) : new JsonObject();
-        data[tag ?? ""] = value;
+        data[tag] = value;
         WriteFile(full, data);
         Announce(file);
     }
@@ -91,14 +90,8 @@ public class ES2
     {
         string file, tag;
         Parse(path, out file, out tag);
-        string full = FullPath(file);
-        if (!File.Exists(full))
-        {
-            throw new FileNotFoundException("Easy Save 2 Error: file '" + file + "' does not exist.", full);
-        }
-        JsonObject data = ReadFile(full);
         JsonNode value;
-        if (!data.TryGetPropertyValue(tag ?? "", out value))
+        if (!ReadFile(FullPath(file)).TryGetPropertyValue(tag, out value))
         {
             throw new KeyNotFoundException("Easy Save 2 Error: tag '" + tag + "' does not exist in file '" + file + "'.");
         }
@@ -109,20 +102,11 @@ public class ES2
     private static void Parse(string path, out string file, out string tag)
     {
         tag = null;
-        int q = path.IndexOf('?');
-        if (q < 0)
-        {
-            file = path;
-            return;
-        }
+        file = path;
+        int q = path.IndexOf("?tag=", StringComparison.Ordinal);
+        if (q < 0) return;
         file = path.Substring(0, q);
-        foreach (string part in path.Substring(q + 1).Split('&'))
-        {
-            if (part.StartsWith("tag=", StringComparison.Ordinal))
-            {
-                tag = part.Substring(4);
-            }
-        }
+        tag = path.Substring(q + 5);
     }
 
     private static string FullPath(string file)
@@ -132,20 +116,13 @@ public class ES2
 
     private static JsonObject ReadFile(string full)
     {
-        JsonNode node = JsonNode.Parse(File.ReadAllText(full));
-        JsonObject data = node as JsonObject;
-        if (data == null)
-        {
-            throw new InvalidDataException("Easy Save 2 Error: '" + full + "' is not a save file.");
-        }
-        return data;
+        return JsonNode.Parse(File.ReadAllText(full)).AsObject();
     }
 
     // Writes beside the file, then moves it over the old one.
     private static void WriteFile(string full, JsonObject data)
     {
-        string dir = Path.GetDirectoryName(full);
-        if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
+        Directory.CreateDirectory(Path.GetDirectoryName(full));
         string temp = full + ".tmp";
         File.WriteAllText(temp, data.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
         File.Move(temp, full, true);
@@ -153,23 +130,10 @@ public class ES2
 
     private static void Announce(string file)
     {
-        if (!hooked)
-        {
-            hooked = true;
-            EngineLoop.Resetting += Forget;
-        }
         int frame = EngineLoop.frameCount;
         int last;
         if (announced.TryGetValue(file, out last) && last == frame) return;
         announced[file] = frame;
-        Action<string> log = EngineLoop.Log;
-        if (log != null) log("[save] " + file);
-    }
-
-    private static void Forget()
-    {
-        EngineLoop.Resetting -= Forget;
-        hooked = false;
-        announced.Clear();
+        EngineLoop.Log("[save] " + file);
     }
 }

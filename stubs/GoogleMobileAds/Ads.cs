@@ -53,7 +53,6 @@ namespace GoogleMobileAds.Api
     public class BannerView
     {
         private bool loaded;
-        private bool destroyed;
 
         public BannerView(string adUnitId, AdSize adSize, AdPosition position)
         {
@@ -62,34 +61,27 @@ namespace GoogleMobileAds.Api
         /// <summary>Loads the banner, which then shows (as the plugin's banners do). Offline: nothing.</summary>
         public void LoadAd(AdRequest request)
         {
-            if (destroyed || AdNetwork.offline) return;
+            if (AdNetwork.offline) return;
             loaded = true;
             EngineLoop.Log("[ad] banner loaded");
         }
 
         public void Show()
         {
-            if (destroyed || !loaded) return;
+            if (!loaded) return;
             EngineLoop.Log("[ad] banner shown");
         }
 
         public void Hide()
         {
-            if (destroyed || !loaded) return;
+            if (!loaded) return;
             EngineLoop.Log("[ad] banner hidden");
-        }
-
-        public void Destroy()
-        {
-            destroyed = true;
-            loaded = false;
         }
     }
 
     public class InterstitialAd
     {
         private bool loaded;
-        private bool destroyed;
 
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdClosed;
@@ -100,13 +92,12 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            if (destroyed) return;
             if (AdNetwork.offline)
             {
                 EngineLoop.Post(() =>
                 {
                     EventHandler<AdFailedToLoadEventArgs> h = OnAdFailedToLoad;
-                    if (h != null && !destroyed) h(this, new AdFailedToLoadEventArgs());
+                    if (h != null) h(this, new AdFailedToLoadEventArgs());
                 });
                 return;
             }
@@ -115,7 +106,7 @@ namespace GoogleMobileAds.Api
 
         public bool IsLoaded()
         {
-            return loaded && !destroyed;
+            return loaded;
         }
 
         /// <summary>Shows the ad; the player closes it at once (OnAdClosed).</summary>
@@ -130,7 +121,6 @@ namespace GoogleMobileAds.Api
 
         public void Destroy()
         {
-            destroyed = true;
             loaded = false;
         }
     }
@@ -149,24 +139,20 @@ namespace GoogleMobileAds.Api
         {
         }
 
+        // A reset of the engine starts with a fresh video: not loaded, no handlers. The loop keeps
+        // its subscribers across resets, so this is added once.
+        static RewardBasedVideoAd()
+        {
+            EngineLoop.Resetting += () => instance = null;
+        }
+
         public static RewardBasedVideoAd Instance
         {
             get
             {
-                if (instance == null)
-                {
-                    instance = new RewardBasedVideoAd();
-                    EngineLoop.Resetting += Forget;
-                }
+                if (instance == null) instance = new RewardBasedVideoAd();
                 return instance;
             }
-        }
-
-        // A reset of the engine starts with a fresh video: not loaded, no handlers.
-        private static void Forget()
-        {
-            EngineLoop.Resetting -= Forget;
-            instance = null;
         }
 
         public void LoadAd(AdRequest request, string adUnitId)
@@ -177,7 +163,7 @@ namespace GoogleMobileAds.Api
                 EngineLoop.Post(() =>
                 {
                     EventHandler<AdFailedToLoadEventArgs> h = OnAdFailedToLoad;
-                    if (h != null && instance == this) h(this, new AdFailedToLoadEventArgs());
+                    if (h != null) h(this, new AdFailedToLoadEventArgs());
                 });
                 return;
             }

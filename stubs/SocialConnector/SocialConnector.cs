@@ -10,23 +10,14 @@ namespace SocialConnector
     {
         public static void Share(string text, string url, string textureUrl)
         {
-            string image;
-            if (!string.IsNullOrEmpty(textureUrl) && File.Exists(textureUrl))
-            {
-                image = textureUrl + " (" + new FileInfo(textureUrl).Length + " bytes)";
-            }
-            else
-            {
-                image = (textureUrl ?? "") + " (no image)";
-            }
-            EngineLoop.Log("[share] text=" + OneLine(text) + " url=" + OneLine(url) + " image=" + image);
+            string image = File.Exists(textureUrl) ? " (" + new FileInfo(textureUrl).Length + " bytes)" : " (no image)";
+            EngineLoop.Log("[share] text=" + OneLine(text) + " url=" + OneLine(url) + " image=" + textureUrl + image);
         }
 
-        // Line breaks are shown as \n so the share stays on one line.
+        // Line breaks (the game writes \r\n) are shown as \n so the share stays on one line.
         private static string OneLine(string s)
         {
-            if (s == null) return "";
-            return s.Replace("\r\n", "\\n").Replace("\r", "\\n").Replace("\n", "\\n");
+            return s.Replace("\r\n", "\\n");
         }
     }
 }

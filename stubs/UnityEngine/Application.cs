@@ -5,7 +5,7 @@ using System.IO;
 namespace UnityEngine
 {
     public enum SystemLanguage { English = 10, Japanese = 22 }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -39,11 +39,8 @@ namespace UnityEngine
 
     public static class Time
     {
-        /// <summary>Scaled game time at the start of this frame.</summary>
-        public static float time => (float)EngineLoop.s_time;
         public static float deltaTime => EngineLoop.s_deltaTime;
         public static float unscaledDeltaTime => EngineLoop.FrameTime;
-        public static int frameCount => EngineLoop.s_frame;
         public static float timeScale
         {
             get => EngineLoop.s_timeScale;
@@ -51,12 +48,11 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
         public int fingerId { get; internal set; }
-        public Vector2 position { get; internal set; }
         public TouchPhase phase { get; internal set; }
     }
 
@@ -70,11 +66,11 @@ namespace UnityEngine
         public static Touch GetTouch(int index)
         {
             if (index != 0 || !EngineLoop.s_touchActive) throw new ArgumentException("Index out of bounds.");
-            return new Touch { fingerId = 0, position = EngineLoop.s_touchPos, phase = EngineLoop.s_touchPhase };
+            return new Touch { fingerId = 0, phase = EngineLoop.s_touchPhase };
         }
 
         public static bool GetMouseButtonDown(int button) => button == 0 && EngineLoop.s_touchActive && EngineLoop.s_touchPhase == TouchPhase.Began;
-        public static bool GetMouseButton(int button) => button == 0 && EngineLoop.s_touchActive && EngineLoop.s_touchPhase != TouchPhase.Ended && EngineLoop.s_touchPhase != TouchPhase.Canceled;
+        public static bool GetMouseButton(int button) => button == 0 && EngineLoop.s_touchActive && EngineLoop.s_touchPhase != TouchPhase.Ended;
     }
 
     public static class Screen
@@ -88,7 +84,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
         public static void LogError(object message) => EngineLoop.Log("[error] " + message);
-        public static void LogException(Exception e) => LogException(e, null);
         public static void LogException(Exception e, Object context)
         {
             var where = ReferenceEquals(context, null) ? "" : " (in " + context.GetType().Name + " of '" + SafeName(context) + "')";
@@ -110,14 +105,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Unity's JSON of serializable objects: public and [SerializeField] fields, enums as numbers.</summary>
+    /// <summary>Unity's JSON of serializable objects: public fields, enums as numbers.</summary>
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint) => Json.Write(obj, prettyPrint);
-        public static T FromJson<T>(string json) => (T)Json.Read(json, typeof(T), null);
-        public static object FromJson(string json, Type type) => Json.Read(json, type, null);
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => Json.Read(json, objectToOverwrite.GetType(), objectToOverwrite);
+        public static string ToJson(object obj) => Json.Write(obj);
+        public static T FromJson<T>(string json) => (T)Json.Read(json, typeof(T));
     }
 }
 

@@ -11,7 +11,7 @@ namespace UnityEngine
     ///
     /// Frame order: wait for background operations (at most 60 s), posted callbacks, Awake/OnEnable of
     /// newly active scripts, Start, Update, coroutines, Invoke timers, the Tweens event, trigger
-    /// enter/exit, LateUpdate, end-of-frame coroutines, deferred Destroy, then time advances.
+    /// enter/exit, end-of-frame coroutines, deferred Destroy, then time advances.
     ///
     /// Reset: raises <see cref="Resetting"/> first (other stand-ins clear their own state there; the
     /// Tweens subscribers are kept), then forgets every object without calling its messages (each
@@ -38,7 +38,7 @@ namespace UnityEngine
 
         // ---- state ----
         internal static int s_frame;
-        internal static double s_time, s_unscaledTime;
+        internal static double s_time;
         internal static float s_timeScale = 1f, s_deltaTime = FrameTime;
         internal static bool s_loading;
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
@@ -47,13 +47,12 @@ namespace UnityEngine
         internal static readonly List<Camera> s_cameras = new List<Camera>();
         internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         internal static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
-        static readonly List<(Object obj, double at)> s_destroyQueue = new List<(Object, double)>();
+        static readonly List<Object> s_destroyQueue = new List<Object>();
         static readonly ConcurrentQueue<Action> s_posted = new ConcurrentQueue<Action>();
         static readonly object s_bgLock = new object();
         static int s_background;
 
         internal static bool s_touchActive;
-        internal static Vector2 s_touchPos;
         internal static TouchPhase s_touchPhase;
         internal static Vector3 s_mousePos;
 
@@ -62,7 +61,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public double at;
-            public float rate;
             public bool cancelled;
         }
 
@@ -109,7 +107,6 @@ namespace UnityEngine
         public static void Touch(Vector2 screenPos, TouchPhase phase)
         {
             s_touchActive = true;
-            s_touchPos = screenPos;
             s_touchPhase = phase;
             s_mousePos = new Vector3(screenPos.x, screenPos.y, 0);
         }
@@ -137,7 +134,7 @@ namespace UnityEngine
             }
             for (int n = s_posted.Count; n > 0 && s_posted.TryDequeue(out var a); n--)
             {
-                try { a(); } catch (Exception e) { Debug.LogException(e); }
+                try { a(); } catch (Exception e) { Debug.LogException(e, null); }
             }
 
             s_frame++;
@@ -160,18 +157,16 @@ namespace UnityEngine
             RunInvokes();
             Tweens?.Invoke(s_deltaTime);
             Physics2D.Step();
-            Call("LateUpdate");
             RunCoroutines(true);
             RunDestroys();
             Compact();
 
             if (s_touchActive)
             {
-                if (s_touchPhase == TouchPhase.Ended || s_touchPhase == TouchPhase.Canceled) s_touchActive = false;
+                if (s_touchPhase == TouchPhase.Ended) s_touchActive = false;
                 else s_touchPhase = TouchPhase.Stationary;
             }
             s_time += FrameTime * s_timeScale;
-            s_unscaledTime += FrameTime;
         }
 
         static bool Live(MonoBehaviour b) => !b.m_destroyed && b.m_enabled && b.m_gameObject.activeInHierarchy;
@@ -203,7 +198,7 @@ namespace UnityEngine
             {
                 var e = s_invokes[i];
                 if (e.cancelled || e.owner.m_destroyed || s_time < e.at - 1e-5) continue;
-                if (e.rate > 0) e.at += e.rate; else e.cancelled = true;
+                e.cancelled = true;
                 var m = Messages.Find(e.owner.GetType(), e.method);
                 if (m == null) { Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called."); continue; }
                 try { Messages.Call(m, e.owner, null); } catch (Exception ex) { Debug.LogException(ex, e.owner); }
@@ -241,12 +236,11 @@ namespace UnityEngine
             lock (s_bgLock) s_background = 0;
             Physics2D.Clear();
             s_frame = 0;
-            s_time = s_unscaledTime = 0;
+            s_time = 0;
             s_timeScale = 1f;
             s_deltaTime = FrameTime;
             s_loading = false;
             s_touchActive = false;
-            s_touchPos = Vector2.zero;
             s_mousePos = Vector3.zero;
         }
 
@@ -304,18 +298,12 @@ namespace UnityEngine
 
         // ---- destruction (internal) ----
 
-        internal static void QueueDestroy(Object obj, float t) { s_destroyQueue.Add((obj, s_time + t)); }
+        internal static void QueueDestroy(Object obj) { s_destroyQueue.Add(obj); }
 
         static void RunDestroys()
         {
-            var due = new List<Object>();
-            s_destroyQueue.RemoveAll(d =>
-            {
-                if (d.obj.m_destroyed) return true;
-                if (s_time < d.at - 1e-5) return false;
-                due.Add(d.obj);
-                return true;
-            });
+            var due = s_destroyQueue.ToArray();
+            s_destroyQueue.Clear();
             foreach (var o in due) DestroyNow(o);
         }
 
@@ -327,7 +315,7 @@ namespace UnityEngine
                 go.m_transform.m_parent?.m_children.Remove(go.m_transform);
                 var all = new List<GameObject>();
                 Gather(go, all);
-                // As in Unity: OnDisable of the enabled scripts, then OnDestroy of the awoken ones.
+                // As in Unity: OnDisable of the enabled scripts, before anything is torn down.
                 foreach (var o in all)
                     foreach (var c in o.m_components.ToArray()) if (c is MonoBehaviour b) Disable(b);
                 foreach (var o in all)
@@ -369,7 +357,6 @@ namespace UnityEngine
             {
                 foreach (var co in s_coroutines) if (co.m_owner == b) co.Stop();
                 foreach (var e in s_invokes) if (e.owner == b) e.cancelled = true;
-                if (b.m_awoken) Messages.Send(b, "OnDestroy");
             }
             c.m_destroyed = true;
         }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 
     /// <summary>
@@ -36,33 +35,24 @@ namespace UnityEngine
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         public override string ToString() => IsNull(this) ? "null" : name + " (" + GetType().FullName + ")";
 
-        /// <summary>Destroys at the end of the current frame (or after t seconds of game time).</summary>
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) { if (!IsNull(obj)) EngineLoop.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) EngineLoop.DestroyNow(obj); }
+        /// <summary>Destroys at the end of the current frame.</summary>
+        public static void Destroy(Object obj) { if (!IsNull(obj)) EngineLoop.QueueDestroy(obj); }
 
-        // Instantiate: a GameObject (or a component's GameObject) is cloned with its whole hierarchy.
-        public static T Instantiate<T>(T original) where T : Object
-            => (T)Cloner.Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-            => (T)Cloner.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-            => (T)Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => (T)Cloner.Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Cloner.Clone(original, parent, false, position, rotation);
+        // Instantiate: a GameObject is cloned with its whole hierarchy.
+        public static GameObject Instantiate(GameObject original)
+            => Cloner.Clone(original, null, null);
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
+            => Cloner.Clone(original, position, rotation);
 
         /// <summary>The first component of type T on an active object (in creation order), or null.</summary>
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static Object FindObjectOfType(Type type)
+        public static T FindObjectOfType<T>() where T : Object
         {
             foreach (var go in EngineLoop.s_objects)
             {
                 if (go.m_destroyed || !go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) return go;
+                if (go is T g) return g;
                 foreach (var c in go.m_components)
-                    if (!c.m_destroyed && type.IsInstanceOfType(c)) return c;
+                    if (!c.m_destroyed && c is T t) return t;
             }
             return null;
         }
@@ -89,7 +79,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
         public int layer { get; set; }
-        public bool CompareTag(string t) => m_tag == t;
 
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy
@@ -110,14 +99,14 @@ namespace UnityEngine
             EngineLoop.Refresh(this);
         }
 
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type type)
+        public T AddComponent<T>() where T : Component
         {
-            if (typeof(Transform).IsAssignableFrom(type)) return m_transform.ReplaceWith(type);
+            var type = typeof(T);
+            if (typeof(Transform).IsAssignableFrom(type)) return (T)(Component)m_transform.ReplaceWith(type);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             EngineLoop.Added(c);
-            return c;
+            return (T)c;
         }
 
         internal void Attach(Component c)
@@ -128,83 +117,34 @@ namespace UnityEngine
             if (c is Collider2D col) EngineLoop.s_colliders.Add(col);
         }
 
-        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(Type type)
+        public T GetComponent<T>()
         {
             foreach (var c in m_components)
-                if (!c.m_destroyed && type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-        public T[] GetComponents<T>() => Cast<T>(GetComponents(typeof(T)));
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in m_components)
-                if (!c.m_destroyed && type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
-        public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            var all = GetComponentsInChildren(type, includeInactive);
-            return all.Length > 0 ? all[0] : null;
+                if (!c.m_destroyed && c is T t) return t;
+            return default;
         }
         /// <summary>This object's and its descendants' components, depth first; inactive ones only when asked.</summary>
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Cast<T>(GetComponentsInChildren(typeof(T), includeInactive));
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            var list = new List<Component>();
-            Collect(m_transform, type, includeInactive, list);
+            var list = new List<T>();
+            Collect(m_transform, includeInactive, list);
             return list.ToArray();
         }
-        static void Collect(Transform t, Type type, bool includeInactive, List<Component> list)
+        static void Collect<T>(Transform t, bool includeInactive, List<T> list)
         {
             var go = t.m_gameObject;
             if (!includeInactive && !go.activeInHierarchy) return;
             foreach (var c in go.m_components)
-                if (!c.m_destroyed && type.IsInstanceOfType(c)) list.Add(c);
-            foreach (var child in t.m_children) Collect(child, type, includeInactive, list);
-        }
-        static T[] Cast<T>(Component[] cs)
-        {
-            var r = new T[cs.Length];
-            for (int i = 0; i < cs.Length; i++) r[i] = (T)(object)cs[i];
-            return r;
+                if (!c.m_destroyed && c is T x) list.Add(x);
+            foreach (var child in t.m_children) Collect(child, includeInactive, list);
         }
 
-        /// <summary>An active object by name, or by a path "a/b" from a root.</summary>
-        public static GameObject Find(string name)
-        {
-            if (name.Contains("/"))
-            {
-                string path = name.TrimStart('/');
-                int slash = path.IndexOf('/');
-                string root = path.Substring(0, slash);
-                foreach (var go in EngineLoop.s_objects)
-                {
-                    if (go.m_destroyed || go.m_transform.m_parent != null || go.name != root) continue;
-                    var t = go.m_transform.Find(path.Substring(slash + 1));
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
-            }
-            foreach (var go in EngineLoop.s_objects)
-                if (!go.m_destroyed && go.name == name && go.activeInHierarchy) return go;
-            return null;
-        }
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject FindWithTag(string tag)
+        /// <summary>The first active object with the tag (in creation order), or null.</summary>
+        public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (var go in EngineLoop.s_objects)
                 if (!go.m_destroyed && go.m_tag == tag && go.activeInHierarchy) return go;
             return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in EngineLoop.s_objects)
-                if (!go.m_destroyed && go.m_tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
         }
     }
 
@@ -215,17 +155,9 @@ namespace UnityEngine
         public GameObject gameObject => m_gameObject;
         public Transform transform => m_gameObject?.m_transform;
         public override string name { get => m_gameObject != null ? m_gameObject.name : base.name; set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; } }
-        public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
-        public bool CompareTag(string t) => m_gameObject.CompareTag(t);
 
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-        public Component[] GetComponents(Type type) => m_gameObject.GetComponents(type);
-        public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => m_gameObject.GetComponentInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_gameObject.GetComponentsInChildren(type, includeInactive);
     }
 
     /// <summary>A component that can be enabled and disabled.</summary>
@@ -242,7 +174,6 @@ namespace UnityEngine
                 if (m_gameObject != null && !m_destroyed) OnEnabledChanged();
             }
         }
-        public bool isActiveAndEnabled => m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
         internal virtual void OnEnabledChanged() { }
     }
 }

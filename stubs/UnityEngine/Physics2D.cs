@@ -13,19 +13,8 @@ namespace UnityEngine
             "Character", "Maps", "Building", "Tiles", "Window",
         };
 
-        public int value;
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-
         /// <summary>The layer's number, or -1 for an unknown name.</summary>
         public static int NameToLayer(string name) => Array.IndexOf(s_names, name);
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_names.Length ? s_names[layer] ?? "" : "";
-        public static int GetMask(params string[] names)
-        {
-            int m = 0;
-            foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     /// <summary>
@@ -55,20 +44,8 @@ namespace UnityEngine
 
         internal bool Usable => !m_destroyed && m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
 
-        /// <summary>World shape: a convex polygon (box) or a circle.</summary>
+        /// <summary>World shape: a convex polygon (box).</summary>
         internal abstract Shape GetShape();
-
-        public Bounds bounds
-        {
-            get
-            {
-                var s = GetShape();
-                var (min, max) = s.Aabb();
-                return new Bounds((min + max) / 2f, max - min);
-            }
-        }
-
-        public bool OverlapPoint(Vector2 point) => GetShape().Contains(point);
     }
 
     public sealed class BoxCollider2D : Collider2D
@@ -89,52 +66,31 @@ namespace UnityEngine
         }
     }
 
-    public sealed class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-
-        internal override Shape GetShape()
-        {
-            var t = transform;
-            var s = t.lossyScale;
-            return Shape.Circle(t.TransformPoint(offset), radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)));
-        }
-    }
-
     /// <summary>Accepted for fidelity; it changes nothing here (triggers need no rigidbody in this stand-in).</summary>
     public sealed class Rigidbody2D : Component
     {
         public bool isKinematic;
-        public float gravityScale = 1f;
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
         public static implicit operator bool(RaycastHit2D h) => h.collider != null;
     }
 
     /// <summary>Point, ray and box-sweep queries over the colliders; trigger enter/exit once a frame.</summary>
     public static class Physics2D
     {
-        public const int AllLayers = -1;
-
         /// <summary>A collider containing the point (the most recently enabled one), or null.</summary>
-        public static Collider2D OverlapPoint(Vector2 point) => OverlapPoint(point, AllLayers);
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask)
+        public static Collider2D OverlapPoint(Vector2 point)
         {
             Collider2D best = null;
             foreach (var c in EngineLoop.s_colliders)
-                if (c.Usable && InMask(c, layerMask) && (best == null || c.m_serial > best.m_serial) && c.GetShape().Contains(point))
+                if (c.Usable && (best == null || c.m_serial > best.m_serial) && c.GetShape().Contains(point))
                     best = c;
             return best;
         }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, Mathf.Infinity, AllLayers);
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, AllLayers);
 
         /// <summary>The nearest collider along the ray; one containing the origin is hit at distance 0.</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
@@ -149,7 +105,7 @@ namespace UnityEngine
                 if (t < bestT || (t == bestT && best != null && c.m_serial > best.m_serial)) { bestT = t; best = c; }
             }
             if (best == null) return default;
-            return new RaycastHit2D { collider = best, distance = bestT, point = origin + dir * bestT };
+            return new RaycastHit2D { collider = best, distance = bestT };
         }
 
         /// <summary>Every collider touched by the box (size, rotated by angle degrees) swept from origin along direction.</summary>
@@ -165,7 +121,7 @@ namespace UnityEngine
                 var s = c.GetShape();
                 if (!swept.Overlaps(s)) continue;
                 float d = Mathf.Clamp(Vector2.Dot(s.Center - origin, dir), 0, distance);
-                hits.Add(new RaycastHit2D { collider = c, distance = d, point = origin + dir * d });
+                hits.Add(new RaycastHit2D { collider = c, distance = d });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
@@ -248,12 +204,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A world-space shape: a convex polygon (counter-clockwise) or a circle.</summary>
+    /// <summary>A world-space shape: a convex polygon (counter-clockwise).</summary>
     internal sealed class Shape
     {
-        internal Vector2[] Points;   // polygon, or null for a circle
+        internal Vector2[] Points;
         internal Vector2 Center;
-        internal float Radius;
 
         internal static Shape Polygon(Vector2[] pts)
         {
@@ -265,7 +220,6 @@ namespace UnityEngine
             foreach (var p in pts) c += p;
             return new Shape { Points = pts, Center = c / pts.Length };
         }
-        internal static Shape Circle(Vector2 c, float r) => new Shape { Center = c, Radius = r };
 
         internal static Shape Box(Vector2 center, Vector2 size, float angleDeg)
         {
@@ -304,7 +258,6 @@ namespace UnityEngine
 
         internal (Vector2, Vector2) Aabb()
         {
-            if (Points == null) return (Center - Vector2.one * Radius, Center + Vector2.one * Radius);
             Vector2 min = Points[0], max = Points[0];
             foreach (var p in Points)
             {
@@ -317,7 +270,6 @@ namespace UnityEngine
         /// <summary>Inside or on the edge.</summary>
         internal bool Contains(Vector2 p)
         {
-            if (Points == null) return (p - Center).sqrMagnitude <= Radius * Radius;
             for (int i = 0; i < Points.Length; i++)
                 if (Cross(Points[i], Points[(i + 1) % Points.Length], p) < -1e-7f) return false;
             return true;
@@ -327,9 +279,6 @@ namespace UnityEngine
         internal bool Overlaps(Shape o)
         {
             const float eps = 1e-5f;
-            if (Points == null && o.Points == null) return (Center - o.Center).magnitude < Radius + o.Radius - eps;
-            if (Points == null) return o.Overlaps(this);
-            if (o.Points == null) return Distance(o.Center) < o.Radius - eps || Contains(o.Center);
             return !Separated(this, o, eps) && !Separated(o, this, eps);
         }
 
@@ -348,42 +297,20 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>Distance from a point to the polygon's boundary.</summary>
-        float Distance(Vector2 p)
-        {
-            float best = float.MaxValue;
-            for (int i = 0; i < Points.Length; i++)
-            {
-                Vector2 a = Points[i], b = Points[(i + 1) % Points.Length], ab = b - a;
-                float t = ab.sqrMagnitude > 0 ? Mathf.Clamp01(Vector2.Dot(p - a, ab) / ab.sqrMagnitude) : 0;
-                best = Math.Min(best, (a + ab * t - p).magnitude);
-            }
-            return best;
-        }
-
         /// <summary>Distance along the ray to the shape (0 when the origin is inside), or +infinity beyond maxDistance.</summary>
         internal float RayHit(Vector2 o, Vector2 dir, float maxDistance)
         {
             if (Contains(o)) return 0f;
             float best = float.PositiveInfinity;
-            if (Points == null)
+            for (int i = 0; i < Points.Length; i++)
             {
-                var m = o - Center;
-                float b = Vector2.Dot(m, dir), c = m.sqrMagnitude - Radius * Radius, disc = b * b - c;
-                if (disc >= 0) { float t = -b - (float)Math.Sqrt(disc); if (t >= 0) best = t; }
-            }
-            else
-            {
-                for (int i = 0; i < Points.Length; i++)
-                {
-                    Vector2 a = Points[i], e = Points[(i + 1) % Points.Length] - a;
-                    float den = dir.x * e.y - dir.y * e.x;
-                    if (Math.Abs(den) < 1e-12f) continue;
-                    var ao = a - o;
-                    float t = (ao.x * e.y - ao.y * e.x) / den;
-                    float u = (ao.x * dir.y - ao.y * dir.x) / den;
-                    if (t >= 0 && u >= 0 && u <= 1) best = Math.Min(best, t);
-                }
+                Vector2 a = Points[i], e = Points[(i + 1) % Points.Length] - a;
+                float den = dir.x * e.y - dir.y * e.x;
+                if (Math.Abs(den) < 1e-12f) continue;
+                var ao = a - o;
+                float t = (ao.x * e.y - ao.y * e.x) / den;
+                float u = (ao.x * dir.y - ao.y * dir.x) / den;
+                if (t >= 0 && u >= 0 && u <= 1) best = Math.Min(best, t);
             }
             return best <= maxDistance ? best : float.PositiveInfinity;
         }

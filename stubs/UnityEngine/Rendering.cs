@@ -1,7 +1,6 @@
 // Headless stand-in of the Unity engine written for this project (no renderer): camera, textures, sprites,
-// renderers, particles, audio and animator keep their state; nothing is drawn or heard.
+// renderers, particles, audio and animator; nothing is drawn, heard or animated (audio prints what it plays).
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -22,7 +21,7 @@ namespace UnityEngine
             get
             {
                 foreach (var c in EngineLoop.s_cameras)
-                    if (!c.m_destroyed && c.m_enabled && c.m_gameObject.CompareTag("MainCamera") && c.m_gameObject.activeInHierarchy) return c;
+                    if (!c.m_destroyed && c.m_enabled && c.m_gameObject.tag == "MainCamera" && c.m_gameObject.activeInHierarchy) return c;
                 return null;
             }
         }
@@ -40,17 +39,12 @@ namespace UnityEngine
         }
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-
-    public class Texture : Object
-    {
-        public virtual int width { get; protected set; }
-        public virtual int height { get; protected set; }
-    }
+    public enum TextureFormat { RGBA32 = 4 }
 
     /// <summary>Pixels in memory, rows from the bottom as in Unity; EncodeToPNG makes real PNG bytes.</summary>
-    public sealed class Texture2D : Texture
+    public sealed class Texture2D : Object
     {
+        readonly int width, height;
         readonly Color[] m_pixels;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
@@ -142,7 +136,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
 
         /// <summary>The sprite's box in world space (axis-aligned).</summary>
         public Bounds bounds
@@ -173,7 +166,6 @@ namespace UnityEngine
             set { var p = m_positions; Array.Resize(ref p, Math.Max(0, value)); m_positions = p; }
         }
         public void SetPosition(int index, Vector3 position) => m_positions[index] = position;
-        public Vector3 GetPosition(int index) => m_positions[index];
     }
 
     public sealed class TrailRenderer : Renderer
@@ -181,25 +173,17 @@ namespace UnityEngine
         public float time = 5f;
     }
 
-    /// <summary>Effects are not simulated: Play/Stop/Emit only note their state.</summary>
+    /// <summary>Effects are not simulated: Emit does nothing.</summary>
     public sealed class ParticleSystem : Component
     {
-        bool m_playing;
-        public bool isPlaying => m_playing;
-        public void Play() => m_playing = true;
-        public void Stop() => m_playing = false;
         public void Emit(int count) { }
     }
 
     /// <summary>A sound by name. Make one with AudioClip.Create(name, lengthSamples, channels, frequency, false).</summary>
     public sealed class AudioClip : Object
     {
-        public int samples { get; private set; }
-        public int frequency { get; private set; }
-        public float length => frequency > 0 ? (float)samples / frequency : 0f;
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
+            => new AudioClip { name = name };
     }
 
     /// <summary>Play prints "[music] clip" for a looping source, else "[sound] clip".</summary>
@@ -210,34 +194,19 @@ namespace UnityEngine
         public float volume = 1f;
         /// <summary>Stored only: nothing plays by itself here (the start sets it false, as the scenes did).</summary>
         public bool playOnAwake = true;
-        [NonSerialized] bool m_playing;
-        [NonSerialized] double m_endsAt;
-
-        /// <summary>A looping source plays until Stop; otherwise for the clip's length (real time).</summary>
-        public bool isPlaying => m_playing && (loop || EngineLoop.s_unscaledTime < m_endsAt);
 
         public void Play()
         {
             if (clip == null) return;
-            m_playing = true;
-            m_endsAt = EngineLoop.s_unscaledTime + clip.length;
             EngineLoop.Log((loop ? "[music] " : "[sound] ") + clip.name);
         }
-        public void PlayOneShot(AudioClip c)
-        {
-            if (c != null) EngineLoop.Log("[sound] " + c.name);
-        }
-        public void Stop() => m_playing = false;
+        /// <summary>Nothing plays on here, so there is nothing to stop.</summary>
+        public void Stop() { }
     }
 
-    /// <summary>Animations are art and are not rebuilt: triggers are only recorded, in order.</summary>
+    /// <summary>Animations are art and are not rebuilt: a trigger changes nothing here.</summary>
     public sealed class Animator : Behaviour
     {
-        [NonSerialized] readonly List<string> m_triggers = new List<string>();
-
-        /// <summary>Every trigger set so far (not a Unity member: lets the start and tests see them).</summary>
-        public IReadOnlyList<string> triggers => m_triggers;
-
-        public void SetTrigger(string name) => m_triggers.Add(name);
+        public void SetTrigger(string name) { }
     }
 }

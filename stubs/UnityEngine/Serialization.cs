@@ -10,7 +10,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    /// <summary>Which fields Unity serializes: public or [SerializeField], not static/readonly/[NonSerialized], of a serializable type.</summary>
+    /// <summary>Which fields Unity serializes: public, not static/readonly/[NonSerialized], of a serializable type.</summary>
     internal static class SerializedFields
     {
         static readonly Dictionary<Type, FieldInfo[]> s_cache = new Dictionary<Type, FieldInfo[]>();
@@ -31,14 +31,14 @@ namespace UnityEngine
 
         internal static bool IsSerialized(FieldInfo fi) =>
             !fi.IsStatic && !fi.IsInitOnly && !fi.IsLiteral && !fi.IsDefined(typeof(NonSerializedAttribute), false)
-            && (fi.IsPublic || fi.IsDefined(typeof(SerializeField), false))
+            && fi.IsPublic
             && IsSerializable(fi.FieldType, true);
 
         /// <summary>A type of this engine stand-in (everything is compiled into one assembly, so by namespace).</summary>
         internal static bool IsEngine(Type t) => t.Namespace != null && (t.Namespace == "UnityEngine" || t.Namespace.StartsWith("UnityEngine."));
 
         internal static bool IsUnityStruct(Type t) =>
-            t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Quaternion) || t == typeof(Color) || t == typeof(Rect) || t == typeof(Bounds) || t == typeof(LayerMask);
+            t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Quaternion) || t == typeof(Color) || t == typeof(Rect) || t == typeof(Bounds);
 
         internal static bool IsSerializable(Type t, bool allowCollection)
         {
@@ -68,16 +68,9 @@ namespace UnityEngine
     {
         static readonly Type[] s_bookkeeping = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform) };
 
-        internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? pos, Quaternion? rot)
+        internal static GameObject Clone(GameObject srcGo, Vector3? pos, Quaternion? rot)
         {
-            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-            var srcGo = original as GameObject ?? (original as Component)?.gameObject;
-            if (srcGo == null)
-            {
-                var copy = (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            if (srcGo == null) throw new ArgumentException("The Object you want to instantiate is null.");
 
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             var pairs = new List<(Component src, Component dst)>();
@@ -92,14 +85,8 @@ namespace UnityEngine
             var srcT = srcGo.m_transform;
             if (pos.HasValue)
             {
-                if (parent != null) t.SetParent(parent, false);
                 t.position = pos.Value;
                 t.rotation = rot.Value;
-            }
-            else if (parent != null)
-            {
-                if (worldSpace) { t.position = srcT.position; t.rotation = srcT.rotation; t.SetParent(parent, true); }
-                else t.SetParent(parent, false);
             }
             else
             {
@@ -111,7 +98,7 @@ namespace UnityEngine
             foreach (var (_, dst) in pairs)
                 if (dst is MonoBehaviour b) EngineLoop.s_behaviours.Add(b);
             EngineLoop.Refresh(root);
-            return map[original];
+            return root;
         }
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
@@ -232,15 +219,15 @@ namespace UnityEngine
     /// <summary>JsonUtility's reader and writer.</summary>
     internal static class Json
     {
-        internal static string Write(object obj, bool pretty)
+        internal static string Write(object obj)
         {
             if (obj == null) return "";
             var sb = new StringBuilder();
-            WriteObject(sb, obj, pretty, 0);
+            WriteObject(sb, obj, 0);
             return sb.ToString();
         }
 
-        static void WriteObject(StringBuilder sb, object obj, bool pretty, int depth)
+        static void WriteObject(StringBuilder sb, object obj, int depth)
         {
             sb.Append('{');
             bool first = true;
@@ -248,16 +235,14 @@ namespace UnityEngine
             {
                 if (!first) sb.Append(',');
                 first = false;
-                if (pretty) sb.Append('\n').Append(' ', 4 * (depth + 1));
                 WriteString(sb, f.Name);
-                sb.Append(pretty ? ": " : ":");
-                WriteValue(sb, f.GetValue(obj), f.FieldType, pretty, depth + 1);
+                sb.Append(":");
+                WriteValue(sb, f.GetValue(obj), f.FieldType, depth + 1);
             }
-            if (pretty && !first) sb.Append('\n').Append(' ', 4 * depth);
             sb.Append('}');
         }
 
-        static void WriteValue(StringBuilder sb, object v, Type type, bool pretty, int depth)
+        static void WriteValue(StringBuilder sb, object v, Type type, int depth)
         {
             if (type == typeof(string)) { WriteString(sb, (string)v ?? ""); return; }
             if (type.IsEnum) { sb.Append(Convert.ToInt64(v).ToString(CultureInfo.InvariantCulture)); return; }
@@ -277,15 +262,13 @@ namespace UnityEngine
                     {
                         if (!first) sb.Append(',');
                         first = false;
-                        if (pretty) sb.Append('\n').Append(' ', 4 * (depth + 1));
-                        WriteValue(sb, x, et, pretty, depth + 1);
+                        WriteValue(sb, x, et, depth + 1);
                     }
-                if (pretty && !first) sb.Append('\n').Append(' ', 4 * depth);
                 sb.Append(']');
                 return;
             }
             if (depth > 10) { sb.Append("{}"); return; }
-            WriteObject(sb, v ?? SerializedFields.New(type), pretty, depth);
+            WriteObject(sb, v ?? SerializedFields.New(type), depth);
         }
 
         static void WriteString(StringBuilder sb, string s)
@@ -309,13 +292,13 @@ namespace UnityEngine
             sb.Append('"');
         }
 
-        internal static object Read(string json, Type type, object target)
+        internal static object Read(string json, Type type)
         {
-            if (string.IsNullOrWhiteSpace(json)) return target ?? (type.IsValueType ? Activator.CreateInstance(type) : null);
+            if (string.IsNullOrWhiteSpace(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
             using (var doc = JsonDocument.Parse(json))
             {
                 if (doc.RootElement.ValueKind != JsonValueKind.Object) throw new ArgumentException("JSON must represent an object type.");
-                var obj = target ?? SerializedFields.New(type);
+                var obj = SerializedFields.New(type);
                 ReadInto(doc.RootElement, obj);
                 return obj;
             }

@@ -16,7 +16,7 @@ namespace UnityEngine
 
         internal Transform() { }
 
-        public Transform parent { get => m_parent; set => SetParent(value, true); }
+        public Transform parent => m_parent;
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
         public IEnumerator GetEnumerator() => new List<Transform>(m_children).GetEnumerator();
@@ -24,7 +24,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => m_localPosition; set => m_localPosition = value; }
         public Quaternion localRotation { get => m_localRotation; set => m_localRotation = value; }
         public Vector3 localScale { get => m_localScale; set => m_localScale = value; }
-        public Vector3 localEulerAngles { get => m_localRotation.eulerAngles; set => m_localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -36,7 +35,7 @@ namespace UnityEngine
             get => m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation;
             set => m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         /// <summary>World scale, ignoring the skew that rotated parents with uneven scale would give.</summary>
         public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
 
@@ -117,12 +116,11 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A UI transform. Its local position is in canvas pixels; anchors are taken as centred, so
-    /// anchoredPosition is the local position. The size is only stored.
+    /// A UI transform. Its local position is in canvas pixels (anchors are taken as centred). The size
+    /// is only stored.
     /// </summary>
     public sealed class RectTransform : Transform
     {
-        public Vector2 anchoredPosition { get => m_localPosition; set => m_localPosition = new Vector3(value.x, value.y, m_localPosition.z); }
         public Vector2 sizeDelta;
     }
 

@@ -43,24 +43,17 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-    public class UIBehaviour : MonoBehaviour { }
-
     /// <summary>Touches in this stand-in are world touches: none is ever over a UI object.</summary>
-    public class EventSystem : UIBehaviour
+    public class EventSystem : MonoBehaviour
     {
         static EventSystem s_fallback;
         static EventSystem s_current;
 
         /// <summary>The last EventSystem enabled, else a detached one (so scripts never see null).</summary>
-        public static EventSystem current
-        {
-            get => s_current ? s_current : (s_fallback ?? (s_fallback = new EventSystem()));
-            set => s_current = value;
-        }
+        public static EventSystem current => s_current ? s_current : (s_fallback ?? (s_fallback = new EventSystem()));
 
         void OnEnable() { s_current = this; }
 
-        public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;
     }
 }
@@ -69,47 +62,39 @@ namespace UnityEngine
 {
     public sealed class Font : Object
     {
-        public Font() { }
         public Font(string name) { this.name = name; }
     }
 
-    /// <summary>Groups UI: alpha and the interactable/raycast flags that children's Selectables obey.</summary>
+    /// <summary>Groups UI: its alpha and interactable flag are only stored (the start reads them).</summary>
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
 
     public sealed class Canvas : Behaviour
     {
         public bool overrideSorting;
-        public int sortingOrder;
     }
 }
 
 namespace UnityEngine.UI
 {
     using UnityEngine.Events;
-    using UnityEngine.EventSystems;
 
-    public abstract class Graphic : UIBehaviour
+    public abstract class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         string m_text = "";
         public string text { get => m_text; set => m_text = value ?? ""; }
         public Font font;
-        public int fontSize = 14;
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite;
         float m_fillAmount = 1f;
@@ -123,29 +108,14 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Outline : UIBehaviour
+    public class Outline : MonoBehaviour
     {
         public Color effectColor = new Color(0, 0, 0, 0.5f);
     }
 
-    public class Selectable : UIBehaviour
+    public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
-
-        /// <summary>Interactable, and not locked by a CanvasGroup above it.</summary>
-        public bool IsInteractable()
-        {
-            if (!interactable) return false;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                foreach (var g in t.GetComponents<CanvasGroup>())
-                {
-                    if (g.enabled && !g.interactable) return false;
-                    if (g.enabled && g.ignoreParentGroups) return true;
-                }
-            }
-            return true;
-        }
     }
 
     public class Button : Selectable
@@ -154,12 +124,9 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    /// <summary>Keeps its value within [minValue, maxValue]; onValueChanged fires on every change.</summary>
+    /// <summary>Keeps its value within [minValue, maxValue].</summary>
     public class Slider : Selectable
     {
-        [Serializable] public class SliderEvent : UnityEvent<float> { }
-        public SliderEvent onValueChanged = new SliderEvent();
-
         float m_min, m_max = 1f, m_value;
 
         public float minValue { get => m_min; set { if (m_min == value) return; m_min = value; Set(m_value); } }
@@ -168,10 +135,7 @@ namespace UnityEngine.UI
 
         void Set(float v)
         {
-            v = m_max < m_min ? Mathf.Clamp(v, m_max, m_min) : Mathf.Clamp(v, m_min, m_max);
-            if (v == m_value) return;
-            m_value = v;
-            onValueChanged.Invoke(v);
+            m_value = m_max < m_min ? Mathf.Clamp(v, m_max, m_min) : Mathf.Clamp(v, m_min, m_max);
         }
     }
 
