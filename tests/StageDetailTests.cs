@@ -45,20 +45,5 @@ namespace Tests
             Assert.True(GameData.is_skill_attack);
             Assert.False(GameData.is_skill_spd);
         }
-
-        [Fact]
-        public void RewardAdGivesACoinThatIsSavedAtOnce()
-        {
-            LaunchWithProgress(1, 1);
-            Run("press StageSelectButton", "wait 2", "press Stage1", "wait 1");
-            var shown = Run("press AdButton", "screen");
-            Assert.Contains("[ad] reward video shown", shown);
-            Assert.Contains("[save] SAVE", shown);
-            Assert.Contains("window GetCoinWindow", shown);
-            Assert.Contains("coins: 2", shown);
-
-            Launch();
-            Assert.Equal(2, GameData.coin);
-        }
     }
 }

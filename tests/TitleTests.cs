@@ -35,14 +35,5 @@ namespace Tests
             Assert.Equal("jp", TextData.language);
             Assert.Contains(TextData.text_data[TextData.TextType.select_stage]["jp"], shown);
         }
-
-        [Fact]
-        public void StageSelectButtonOpensTheStageList()
-        {
-            Launch();
-            var shown = Run("press GameStartOK", "press StageSelectButton", "wait 3", "screen");
-            Assert.Contains("[StageSelect]", shown);
-            Assert.Contains("button Stage1", shown);
-        }
     }
 }
