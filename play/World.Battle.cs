@@ -110,7 +110,7 @@ namespace Play
             // the start banner: its clip plays a sound, a lightning and hides it (events of the clip)
             var startBanner = Build.UI("BattleStart", BattleScreen, false);
             startBanner.AddComponent<Image>().sprite = Build.BlankSprite("battle_start", 480, 160);
-            startBanner.AddComponent<Animator>();
+            startBanner.AddComponent<Animator>().events = new[] { ("OnDon", 0.2f), ("OnLightning", 0.8f), ("endAnimation", 2f) };
             var startEffect = startBanner.AddComponent<BattleEffect>();
             startEffect.Lightning = Build.Image("Lightning", startBanner).gameObject;
             startEffect.don_se = Build.Clip("don");
@@ -149,7 +149,7 @@ namespace Play
             bm.EffectWarpAttack = warp;
             var jump = Build.Obj("EffectJump", BattlePrefabs);
             jump.AddComponent<SpriteRenderer>();
-            jump.AddComponent<Animator>();
+            jump.AddComponent<Animator>().events = new[] { ("endAnimation", 0.5f) };
             jump.AddComponent<JampAnimation>();
             bm.EffectJump = jump;
             bm.tutorial = tutorial;
@@ -269,7 +269,7 @@ namespace Play
             var e = Build.Obj(name, BattlePrefabs);
             var sr = e.AddComponent<SpriteRenderer>();
             sr.sprite = Build.BlankSprite(name, w, h);
-            e.AddComponent<Animator>();
+            e.AddComponent<Animator>().events = new[] { ("endAnimation", 0.5f) };
             e.AddComponent<EffectManager>();
             return sr;
         }
@@ -341,13 +341,13 @@ namespace Play
 
             var flash = Build.Image("Flash", w).gameObject;
             BattleStretch(flash);
-            flash.AddComponent<Animator>();
+            flash.AddComponent<Animator>().events = new[] { ("endAnimation", 0.5f) };
             flash.AddComponent<EndAnimation>();
             flash.SetActive(false);
 
             var failed = Build.Text("Failed", w, "Failed").gameObject;
             failed.transform.localPosition = new Vector3(0f, 330f, 0f);
-            failed.AddComponent<Animator>();
+            failed.AddComponent<Animator>().events = new[] { ("endAnimation", 1f) };
             failed.AddComponent<FaildAnimation>();
             failed.SetActive(false);
             var clear = Build.Text("Clear", w, "Clear").gameObject;
@@ -416,7 +416,7 @@ namespace Play
             var star = Build.Image(name, parent).gameObject;
             star.transform.localPosition = new Vector3(x, 0f, 0f);
             var effect = Build.Image(name + "New", star).gameObject;
-            effect.AddComponent<Animator>();
+            effect.AddComponent<Animator>().events = new[] { ("onSE", 0.2f), ("changeStar", 0.5f) };
             var sa = effect.AddComponent<StarAnimation>();
             sa.game_manager = GameManager;
             sa.get_star_se = Build.Clip("get_star");

@@ -90,6 +90,8 @@ namespace Play
             var tc = logo.gameObject.AddComponent<TitleController>();
             tc.jp = Build.BlankSprite("title_jp", 560, 280);
             tc.en = Build.BlankSprite("title_en", 560, 280);
+            // a touch on the title leaves particles where it is
+            Title.AddComponent<TapManager>().tapEffect = Build.Obj("TapEffect", Title).AddComponent<ParticleSystem>();
 
             var stage = MenuButton("StageSelectButton", canvas, TextData.TextType.select_stage, null);
             At(stage, 0, 0);

@@ -86,6 +86,15 @@ namespace Tests
             Assert.Contains("text Clear \"Clear\"", end);
             Assert.Contains("building 8_11 player", end);
             Assert.Contains("building 8_19 player", end);
+
+            // the clips' events: the start banner hid itself, the tapped towers show again, the effects went back to the pool
+            Assert.False(World.Battle.BattleStatrtSprite.activeSelf);
+            foreach (var tile in new[] { "8_3", "8_11", "8_19" }) Assert.True(Tower(tile).GetComponent<SpriteRenderer>().enabled);
+            var effects = ObjectPool.instance.GetComponentsInChildren<EffectManager>(true);
+            Assert.Contains(effects, e => e.name == "EffectAttack(Clone)");
+            Assert.All(effects, e => Assert.False(e.gameObject.activeSelf));
+            World.Battle.attackEffect(Vector2.zero, OwnerDatas.Owner.player);
+            Assert.Equal(effects.Length, ObjectPool.instance.GetComponentsInChildren<EffectManager>(true).Length);
         }
 
         [Fact]

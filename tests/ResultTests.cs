@@ -31,6 +31,8 @@ namespace Tests
             Run("press GameStartOK", "press OptionButton", "press Normal", "press OptionClose");
             var result = WinStageOne();
             Assert.Contains("text Clear \"Clear\"", result);
+            Assert.Contains("[sound] get_star", result);
+            Assert.Contains("stars: StarEasy off, StarNormal on, StarHard off", result);
             Assert.Contains("[sound] coin", result);
             Assert.Contains("text GetCoinLabel \"Coin +1\"", result);
             // two towers taken (10 each) and 20 for normal: 125, a full bar of 100 turns into a coin

@@ -10,12 +10,12 @@ namespace UnityEngine
     /// Drives the game in place of Unity's player loop; everything runs on the thread that calls Frame.
     ///
     /// Frame order: wait for background operations (at most 60 s), posted callbacks, Awake/OnEnable of
-    /// newly active scripts, Start, Update, coroutines, Invoke timers, the Tweens event, trigger
+    /// newly active scripts, Start, Update, coroutines, Invoke timers, animation events, the Tweens event, trigger
     /// enter/exit, end-of-frame coroutines, deferred Destroy, then time advances.
     ///
     /// Reset: raises <see cref="Resetting"/> first (other stand-ins clear their own state there; the
     /// Tweens subscribers are kept), then forgets every object without calling its messages (each
-    /// becomes == null), and clears coroutines, invokes, trigger pairs, posted callbacks, background
+    /// becomes == null), and clears coroutines, invokes, playing clips, trigger pairs, posted callbacks, background
     /// count, time (0, timeScale 1, frame 0) and the touch. Log is kept.
     ///
     /// Touch: a touch set with Touch() is seen by the next frame. After a frame that saw Began or
@@ -47,6 +47,7 @@ namespace UnityEngine
         internal static readonly List<Camera> s_cameras = new List<Camera>();
         internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         internal static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
+        internal static readonly List<Animator> s_animators = new List<Animator>();
         static readonly List<Object> s_destroyQueue = new List<Object>();
         static readonly ConcurrentQueue<Action> s_posted = new ConcurrentQueue<Action>();
         static readonly object s_bgLock = new object();
@@ -155,6 +156,7 @@ namespace UnityEngine
             Call("Update");
             RunCoroutines(false);
             RunInvokes();
+            foreach (var a in s_animators.ToArray()) a.Step();
             Tweens?.Invoke(s_deltaTime);
             Physics2D.Step();
             RunCoroutines(true);
@@ -213,6 +215,7 @@ namespace UnityEngine
             s_cameras.RemoveAll(o => o.m_destroyed);
             s_coroutines.RemoveAll(c => c.m_done);
             s_invokes.RemoveAll(e => e.cancelled || e.owner.m_destroyed);
+            s_animators.RemoveAll(a => !a.Playing);
         }
 
         /// <summary>Forgets everything: a fresh engine, as in a new process.</summary>
@@ -231,6 +234,7 @@ namespace UnityEngine
             foreach (var co in s_coroutines) co.Stop();
             s_coroutines.Clear();
             s_invokes.Clear();
+            s_animators.Clear();
             s_destroyQueue.Clear();
             while (s_posted.TryDequeue(out _)) { }
             lock (s_bgLock) s_background = 0;
@@ -255,6 +259,7 @@ namespace UnityEngine
                 UpdateState(b);
             }
             else if (c is Collider2D col) col.UpdateEffective();
+            else if (c is Animator a) a.UpdateActive();
         }
 
         /// <summary>Brings every script in the hierarchy in line with its activation: Awake, OnEnable, OnDisable.</summary>
@@ -264,6 +269,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour b) UpdateState(b);
                 else if (c is Collider2D col) col.UpdateEffective();
+                else if (c is Animator a) a.UpdateActive();
             }
             foreach (var child in go.m_transform.m_children.ToArray())
                 if (!child.m_destroyed) Refresh(child.m_gameObject);

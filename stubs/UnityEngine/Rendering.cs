@@ -1,5 +1,6 @@
 // Headless stand-in of the Unity engine written for this project (no renderer): camera, textures, sprites,
-// renderers, particles, audio and animator; nothing is drawn, heard or animated (audio prints what it plays).
+// renderers, particles, audio and animator; nothing is drawn, heard or animated (audio prints what it plays,
+// the animator calls its clip's events).
 using System;
 using System.IO;
 
@@ -204,9 +205,54 @@ namespace UnityEngine
         public void Stop() { }
     }
 
-    /// <summary>Animations are art and are not rebuilt: a trigger changes nothing here.</summary>
+    /// <summary>
+    /// The clips are art and are not rebuilt; only their events are kept, as the start gives them
+    /// (method name, time in seconds). The clip plays when the object becomes active and at SetTrigger,
+    /// on scaled game time; each event calls its method by name, private ones included, on the scripts
+    /// of this object. An object made inactive stops its clip. Without events nothing happens.
+    /// </summary>
     public sealed class Animator : Behaviour
     {
-        public void SetTrigger(string name) { }
+        public (string method, float time)[] events = new (string, float)[0];
+        [NonSerialized] bool m_active;
+        [NonSerialized] double m_start;
+        [NonSerialized] int m_next = int.MaxValue;
+
+        public void SetTrigger(string name) { if (m_gameObject.activeInHierarchy) Play(); }
+
+        void Play()
+        {
+            m_start = EngineLoop.s_time;
+            m_next = 0;
+            if (events.Length > 0 && !EngineLoop.s_animators.Contains(this)) EngineLoop.s_animators.Add(this);
+        }
+
+        /// <summary>Plays from the start when the object has become active; stops when it is inactive.</summary>
+        internal void UpdateActive()
+        {
+            bool active = m_gameObject.activeInHierarchy;
+            if (active && !m_active) Play();
+            else if (!active) m_next = int.MaxValue;
+            m_active = active;
+        }
+
+        internal bool Playing => !m_destroyed && m_next < events.Length;
+
+        /// <summary>Calls the events that are due.</summary>
+        internal void Step()
+        {
+            while (!m_destroyed && m_next < events.Length && EngineLoop.s_time - m_start >= events[m_next].time - 1e-5)
+            {
+                var method = events[m_next++].method;
+                bool received = false;
+                foreach (var c in m_gameObject.m_components.ToArray())
+                    if (c is MonoBehaviour b && !b.m_destroyed && Messages.Find(b.GetType(), method) != null)
+                    {
+                        received = true;
+                        Messages.Send(b, method);
+                    }
+                if (!received) Debug.LogError("AnimationEvent '" + method + "' on " + name + " has no receiver!");
+            }
+        }
     }
 }
