@@ -34,14 +34,6 @@ namespace Tests
             return frames;
         }
 
-        void StartStage(int stage)
-        {
-            Random.InitState(stage);
-            var page = stage > 10 ? "press NextPage" : "wait 0";
-            Run("press StageSelectButton", "wait 3", page, "wait 1", "press Stage" + stage, "wait 2", "press PlayButton", "wait 6");
-            Assert.Equal(GameManager.GameMode.battle, GameData.game_mode);
-        }
-
         void StartStageOne()
         {
             Launch();

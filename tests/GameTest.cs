@@ -66,6 +66,15 @@ namespace Tests
             Run("press MapEditorButton", "wait 3", "press AgreePolicy", "wait 3", "press NewMapButton", "wait 3");
         }
 
+        /// <summary>A stage from the stage list into its battle, Random seeded with the stage's number.</summary>
+        protected void StartStage(int stage)
+        {
+            UnityEngine.Random.InitState(stage);
+            var page = stage > 10 ? "press NextPage" : "wait 0";
+            Run("press StageSelectButton", "wait 3", page, "wait 1", "press Stage" + stage, "wait 2", "press PlayButton", "wait 6");
+            Assert.Equal(GameManager.GameMode.battle, GameData.game_mode);
+        }
+
         /// <summary>Stars won on a stage (0 is stage 1), as the result window keeps them; the stages before it get entries too, as the stage list makes them.</summary>
         protected static void Stars(int stage, bool easy, bool normal, bool hard)
         {

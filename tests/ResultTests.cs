@@ -6,14 +6,6 @@ namespace Tests
     /// <summary>The result (job 6): rewards and their saving, back, retry, retire, tutorial panels.</summary>
     public class ResultTests : GameTest
     {
-        void StartStage(int stage)
-        {
-            Random.InitState(stage);
-            var page = stage > 10 ? "press NextPage" : "wait 0";
-            Run("press StageSelectButton", "wait 3", page, "wait 1", "press Stage" + stage, "wait 2", "press PlayButton", "wait 6");
-            Assert.Equal(GameManager.GameMode.battle, GameData.game_mode);
-        }
-
         /// <summary>Stage 1 won: the neutral tower taken with a quarter, the enemy's with the rest.</summary>
         string WinStageOne()
         {
