@@ -296,17 +296,17 @@ public class AIManager : MonoBehaviour {
                                     target_tower = tmp_tower;
                                 }
                             }
+                        }
 
-                            // 判定できるタワーがある場合は、移動命令して次のタワーへ
-                            if (target_tower != null) {
-                                // ワープが近い場合は、ワープに設定したターゲットでは、より遠いオーナーのタワーの判定は行わない
-                                if (warp_target != null && target_dis > warp_dis) {
-                                    from_tower.moveCharacterForAttack(warp_target.gameObject, send_chara_per);
-                                    continue;
-                                }
-                                from_tower.moveCharacterForAttack(target_tower.gameObject, send_chara_per);
+                        // 判定できるタワーがある場合は、移動命令して次のタワーへ
+                        if (target_tower != null) {
+                            // ワープが近い場合は、ワープに設定したターゲットでは、より遠いオーナーのタワーの判定は行わない
+                            if (warp_target != null && target_dis > warp_dis) {
+                                from_tower.moveCharacterForAttack(warp_target.gameObject, send_chara_per);
                                 continue;
                             }
+                            from_tower.moveCharacterForAttack(target_tower.gameObject, send_chara_per);
+                            continue;
                         }
                     }
 

@@ -109,6 +109,7 @@ public class ButtleManager : MonoBehaviour {
 
         tower_list.Clear();
         recaver_tower_list.Clear();
+        warp_towers.Clear();
 
         player_hp.SetActive(false);
 
@@ -608,6 +609,7 @@ public class ButtleManager : MonoBehaviour {
 
         tower_list.Clear();
         recaver_tower_list.Clear();
+        warp_towers.Clear();
 
         player_hp.SetActive(false);
 
@@ -658,7 +660,7 @@ public class ButtleManager : MonoBehaviour {
             Vector2 point = getTileNameToVector(child.name);
             if (point.x <= min_x)
             {
-                min_x = Mathf.RoundToInt(point.x)+1;
+                min_x = Mathf.RoundToInt(point.x);
             }
             if (point.x >= max_x)
             {
@@ -671,7 +673,7 @@ public class ButtleManager : MonoBehaviour {
             }
             if (point.y <= min_y)
             {
-                min_y = Mathf.RoundToInt(point.y) + 1;
+                min_y = Mathf.RoundToInt(point.y);
             }
         }
 

@@ -76,8 +76,8 @@ public class CharacterManager : OwnerDatas
                 gameObject.SetActive(false);
             }
             // A unit whose position has not changed across frames while marching is treated as
-            // arrived; after 10 still frames it lands on the target tower even if the path tween
-            // never completed.
+            // arrived; after 10 still frames in a row it lands on the target tower even if the
+            // path tween never completed.
             if (old_pos == transform.position)
             {
                 same_pos++;
@@ -89,6 +89,7 @@ public class CharacterManager : OwnerDatas
             else
             {
                 old_pos = transform.position;
+                same_pos = 0;
             }
         }
     }
@@ -227,9 +228,10 @@ public class CharacterManager : OwnerDatas
         changeAnim(target.transform.position);
         string play_anim = now_anim_name;
         col.enabled = true;
-        // The first OnUpdate re-fires the direction trigger chosen at launch whenever another call
-        // has changed now_anim_name, so the march keeps one facing for the whole path.
-        tween = transform.DOPath(paths, speed_time, PathType.CatmullRom).SetEase(Ease.Linear).OnUpdate(()=> { if (play_anim != now_anim_name) { anim.SetTrigger(play_anim); now_anim_name = play_anim; } }).OnUpdate (() => {
+        // Each update re-fires the direction trigger chosen at launch whenever another call has
+        // changed now_anim_name, so the march keeps one facing for the whole path. A tween keeps
+        // one update callback, so this and the terrain damage share it.
+        tween = transform.DOPath(paths, speed_time, PathType.CatmullRom).SetEase(Ease.Linear).OnUpdate(()=> { if (play_anim != now_anim_name) { anim.SetTrigger(play_anim); now_anim_name = play_anim; }
             // && binds tighter than ||, so the activeSelf check guards only the volcano case; sand
             // damage is evaluated even when the object is inactive.
             if (gameObject.activeSelf && battle_manager.map_type == GameManager.MapType.volc && owner != Owner.enemy1
@@ -722,9 +724,9 @@ public class CharacterManager : OwnerDatas
 
         if (state == 1)
         {
-            // Forest slows the march to 0.7 speed; speed returns to 1 only when no slip is
+            // Forest slows the march to 0.7 speed and speed returns to 1 only when no slip is
             // running, so a slip in progress keeps its reversed scale.
-            if (col_num_forest > 0)
+            if (col_num_forest > 0 && special_time <= 0)
             {
                 tween.timeScale = 0.7f;
             }

@@ -75,9 +75,14 @@ public class GaugeManager : MonoBehaviour {
         foreach( OwnerDatas.Owner k in System.Enum.GetValues(typeof(OwnerDatas.Owner)) ) {
             if ( hps.ContainsKey(k) ) {
                 gauge = this.getGauge(k);
-                text = this.getText(k);
                 rest_hp -= hps[k];
                 gauge.fillAmount = 1.0f - rest_hp / total_hp;
+                // none has no label; its band still moves the next label's start.
+                if ( k == OwnerDatas.Owner.none ) {
+                    bef_fill = gauge.fillAmount;
+                    continue;
+                }
+                text = this.getText(k);
                 text.GetComponent<RectTransform>().localPosition = this.setTextPos( gauge.fillAmount, bef_fill );
                 bef_fill = gauge.fillAmount;
                 int text_i = Mathf.CeilToInt(hps[k]);

@@ -406,10 +406,11 @@ public class TowerManager : OwnerDatas {
         int count_before = enemy_characters[o].Count;
         float _hp = Mathf.RoundToInt(battle_hps[o] * per);
         // Unlike moveCharacterForAttack, the number of soldiers sent back scales with set_per
-        // instead of coming from the HP.
-        int count_after = Mathf.RoundToInt(count_before * per);
+        // instead of coming from the HP; at least one goes.
+        int count_after = Mathf.Max(1, Mathf.RoundToInt(count_before * per));
 
-        if (battle_hps[o] < 1) {
+        // As in moveCharacterForAttack, nothing is sent without HP or soldiers at the tower.
+        if (battle_hps[o] < 1 || count_before == 0) {
             return result;
         }
         if (battle_hps[o] >= 1 && _hp == 0) {
@@ -869,7 +870,7 @@ public class TowerManager : OwnerDatas {
             if (is_tower_attack_animation && c != null && c.gameObject.activeSelf == false) {
                 c = null;
             }
-            if (aim_circle.targets.Count > 0) {
+            if (aim_circle.targets.Count > 0 && !is_tower_attack_animation) {
                 int index = Random.Range(0, aim_circle.targets.Count);
                 c = aim_circle.targets[index];
                 if (!is_tower_attack_animation) {

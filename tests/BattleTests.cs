@@ -146,6 +146,47 @@ namespace Tests
         }
 
         [Fact]
+        public void AQuarterOfTheOnlySoldierAtAContestedTowerStillGoesBack()
+        {
+            StartStageOne();
+            var tower = Tower("8_19");
+            Run("tap 8_3", "tap 8_19", "press Send25");
+            for (int f = 0; f < 600 && !tower.battle_hps.ContainsKey(OwnerDatas.Owner.player); f++) EngineLoop.Frame();
+            Run("tap 8_19", "tap 8_3");
+            var back = Send("Send25");
+            Assert.Single(back);
+            Assert.Equal(Tower("8_3").gameObject, back[0].target_tower);
+        }
+
+        [Fact]
+        public void TheComputerReinforcesItsNearestEmbattledTower()
+        {
+            // enemy1's 2_15 (listed first) and 14_15 come under attack together; its 14_21 lies nearer 14_15
+            PlayMap(0, "", "", "\"2_15\",\"14_15\",\"14_21\",\"2_3\",\"14_3\"", "0,0,0,0,0", "2,2,2,1,1", "20,20,60,200,200", "20,20,60,200,200");
+            World.Battle.GetComponent<AIManager>().difficulty = GameManager.Difficulty.hard;   // thinks every 0.3 to 0.5 s, not the test play's 5 to 10
+            Run("tap 2_3", "tap 2_15", "press Send25", "wait 0.2", "tap 14_3", "tap 14_15", "press Send25");
+            var sent = new List<CharacterManager>();
+            for (int f = 0; f < 900 && sent.Count == 0; f++)
+            {
+                EngineLoop.Frame();
+                sent = World.BattleCharacters.GetComponentsInChildren<CharacterManager>().Where(c => c.owner == OwnerDatas.Owner.enemy1 && c.state == 1).ToList();
+            }
+            Assert.True(Tower("2_15").is_attacked && Tower("14_15").is_attacked);
+            Assert.All(sent, c => Assert.Equal(Tower("14_15").gameObject, c.target_tower));
+        }
+
+        [Fact]
+        public void TheStartZoomsToTheUsedTilesAndARetryListsEachWarpTowerOnce()
+        {
+            // chips from the left edge (0_6 to 3_6) need the whole width, zoom 1; the towers near the middle and a warp tower
+            PlayMap(0, "\"0_6\",\"1_6\",\"2_6\",\"3_6\"", "0,0,0,0", "\"8_3\",\"8_19\",\"14_10\"", "0,0,7", "1,2,0", "30,10,10", "20,1,0");
+            Assert.Equal(Vector3.one, World.GameMain.transform.Find("BattleMain").localScale);
+            Run("tap 8_3", "tap 8_19", "press Send100", "wait 20", "press ResultRetry", "wait 8");
+            Assert.Equal(GameManager.GameMode.battle, GameData.game_mode);
+            Assert.Equal(new[] { Tower("14_10").gameObject }, World.Battle.warp_towers);
+        }
+
+        [Fact]
         public void MountainBetweenTowersBlocksTheSendAlsoAfterRetargetingAndAClearLineSends()
         {
             // own tower at 8_3, a mountain row at 6 in front of it, two enemies behind the same

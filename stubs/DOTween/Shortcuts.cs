@@ -145,13 +145,10 @@ namespace DG.Tweening
             return t;
         }
 
-        /// <summary>
-        /// Adds a callback run after every update. Callbacks add up: a second OnUpdate runs after
-        /// the first (as the game scripts expect).
-        /// </summary>
+        /// <summary>Sets the callback run after every update; a second call replaces the first.</summary>
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
         {
-            t.onUpdate += action;
+            t.onUpdate = action;
             return t;
         }
 
