@@ -117,8 +117,8 @@ namespace Play
         /// <summary>
         /// A fresh launch: the game's static state starts from its initial values, as in a new
         /// process (World.Create may run several times in one process, as the tests do).
-        /// MapChipMasterData's tables are static and Add throws on a second fill; GameData's
-        /// stage_state likewise when GameManager reads a save. The initial values are those seen
+        /// MapChipMasterData's tables are static; GameData's stage_state throws on Add when
+        /// GameManager reads a save a second time. The initial values are those seen
         /// when World is first used (a type initializer cannot be run twice on .NET).
         /// </summary>
         static readonly System.Type[] gameStaticTypes = { typeof(GameData), typeof(MapChipMasterData),

@@ -41,6 +41,11 @@ public class MapChipMasterData : MonoBehaviour {
     // Use this for initialization
     void Awake () {
         sprite_data = GetComponent<SpriteData>();
+        // The tables are static and outlive the component, so a second Awake starts them empty.
+        map_chip.Clear();
+        map_chip_order.Clear();
+        build_chip.Clear();
+        build_chip_order.Clear();
         //マップチップ登録
         setMapChip();
         //建物登録
@@ -88,9 +93,7 @@ public class MapChipMasterData : MonoBehaviour {
         {
             mm.init(start_id, s[i], special_flag);
 
-            // Dictionary.Add throws on a duplicate key, so calling setMapChip twice in one session
-            // would fail, because map_chip and map_chip_order are static and outlive the
-            // component.
+            // Dictionary.Add throws on a duplicate key; Awake empties the static tables first.
             if (!map_chip.ContainsKey(type))
             {
                 map_chip.Add(type, new Dictionary<int, MapChipMaster>());

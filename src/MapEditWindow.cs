@@ -304,7 +304,7 @@ public class MapEditWindow : MonoBehaviour
         {
             // Pressing the chip that is already selected clears the selection and returns to
             // object paint mode.
-            if (num == map_chip_data.num)
+            if ((num == 0 ? 0 : MapChipMasterData.build_chip_order[map_manager.map_type][num - 1]) == map_chip_data.num)
             {
                 this.DeselectChip();
                 this.map_manager.editor_type = MapManager.EditorType.ObjectPaint;

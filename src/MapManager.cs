@@ -457,7 +457,7 @@ public class MapManager : MonoBehaviour {
 	/// <summary>
 	/// Frees every tile of the building under the tap and hides it. The footprint is worked out
 	/// again from the sprite size at 32 pixels per tile and 100 pixels per unit: a 0.64 by 0.32
-	/// unit sprite is 2 by 1 tiles.
+	/// unit sprite is 2 by 1 tiles. A tap on a free tile puts down the building in hand.
 	/// </summary>
 	void deleteBuild(Vector2 pos){
 
@@ -467,7 +467,7 @@ public class MapManager : MonoBehaviour {
 		}
 
 		if (!usedTileForBuilding.ContainsKey (map_tile.name)) {
-			selected_map_chip = null;
+			completeBuild ();
 			return;
 		}
 
@@ -592,6 +592,7 @@ public class MapManager : MonoBehaviour {
 		bool pull = false;
 		if (Parent.transform.Find (map_tile.name)) {
 			map = Parent.transform.Find (map_tile.name).gameObject;	
+			map.transform.position = new Vector2 (map_tile.transform.position.x, map_tile.transform.position.y);
 		} else {
 
 			foreach (Transform child in Parent.transform) {
@@ -688,6 +689,12 @@ public class MapManager : MonoBehaviour {
 			if (child.gameObject.activeSelf) {
 				if (child.GetComponent<MapChipData> ().num % 1000 >= map_chip_master.special_number) {
 					child.gameObject.SetActive (false);
+					// Its tiles are freed, as deleteBuild does.
+					foreach (string key in new List<string> (usedTileForBuilding.Keys)) {
+						if (usedTileForBuilding [key] == child.name) {
+							usedTileForBuilding.Remove (key);
+						}
+					}
 				} else {
 
 					//ここに入るという事は、テクスチャを変えなければならないという事

@@ -151,9 +151,9 @@ public class PowerWindowManager : MonoBehaviour
 		{
 			limit_slider.value = data.max_hp;
 		}
-		init_slider.value = data.hp;
-		// Setting maxValue clamps the starting value to the limit, so hp 80 with a limit of 50
-		// shows 50.
+		// The limit is set first, so the starting value is clamped to this building's limit and not
+		// the previous one's: hp 80 with a limit of 50 shows 50.
 		init_slider.maxValue = limit_slider.value;
+		init_slider.value = data.hp;
 	}
 }

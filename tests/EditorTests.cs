@@ -159,6 +159,13 @@ namespace Tests
             // 8_3 moved up to 8_7 leaves 9_4 free; 16_10 deleted leaves 16_11 free
             Run("drag 8_3 8_5 8_7", PutDown, "press 1", "tap 9_4", PutDown, "press 0", "tap 17_11", "press 1", "tap 16_11", PutDown);
             Assert.Equal(new[] { "16_11", "8_7", "9_4" }, PlacedNames());
+
+            // the chip pressed again is put back; the eraser's tap on a free tile puts down the one in hand;
+            // a deleted building's place takes a new one where the first stood
+            var first = Building("8_7").transform.position;
+            Run("press 1", "press 1", "tap 3_14", "press 1", "tap 12_12", "press 0", "tap 5_20", "tap 12_12", "tap 8_7", "press 1", "tap 8_7", PutDown);
+            Assert.Equal(new[] { "16_11", "8_7", "9_4" }, PlacedNames());
+            Assert.Equal(first, Building("8_7").transform.position);
         }
 
         [Fact]
@@ -183,6 +190,9 @@ namespace Tests
             Assert.Equal(new[] { OwnerDatas.Owner.enemy3, OwnerDatas.Owner.none }, json.o);
             Assert.Equal(new[] { 60, 40 }, json.b_mh);
             Assert.Equal(new[] { 60, 0 }, json.b_h);
+
+            // reopened after the lower limit of 8_17, 8_3 still shows its own soldiers
+            Assert.Contains("slider InitSlider=60 (0..60)", Run("tap 8_3", "wait 1", "screen"));
         }
 
         [Fact]
