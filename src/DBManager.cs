@@ -472,7 +472,7 @@ public class DBManager : MonoBehaviour
         byte[] textBytes = enc.GetBytes(planeStr);
         byte[] keyBytes = enc.GetBytes(key);
 
-        HMACSHA256 hmac = new HMACSHA256(keyBytes);
+        using HMACSHA256 hmac = new HMACSHA256(keyBytes);
         byte[] hashBytes = hmac.ComputeHash(textBytes);
 
         string hash = String.Empty;

@@ -151,7 +151,7 @@ public class EveryOneMapManager : MonoBehaviour {
             while ( GameData.is_policy == false ) {
                 yield return new WaitForEndOfFrame();
                 if ( GameData.server_save_state == GameManager.ServerStatus.back_title ) {
-                    yield return null;
+                    yield break;
                 }
             }
         }
@@ -437,10 +437,10 @@ public class EveryOneMapManager : MonoBehaviour {
             return;
         }
 
+        // long.Parse throws on non-digit or out-of-range input, before the mode and label change.
+        this.search_id = long.Parse(id);
         this.sort_mode = sortMode.search;
         change_sort_button_text.text = TextData.text_data[TextData.TextType.sort_search_id][TextData.language];
-        // long.Parse throws on non-digit or out-of-range input.
-        this.search_id = long.Parse(id);
         init(true);
     }
 

@@ -24,9 +24,8 @@ public class FadeOut : MonoBehaviour
 	public void changeSceneWithObjects(List<GameObject> close, GameObject open)
 	{
 		close_objects.Clear();
-		// Keeps the caller's list itself, not a copy, so the caller's later changes affect which
-		// objects get closed.
-		close_objects = close;
+		// Copies the caller's list, so a later call or change to it does not alter this fade.
+		close_objects.AddRange(close);
 		StartCoroutine(fadeout(open));
 	}
 
