@@ -10,8 +10,8 @@ namespace Tests
     {
         TowerManager Tower(string tile) => World.BattleMapDatas.transform.Find("BuildParent/" + tile).GetComponent<TowerManager>();
 
-        List<CharacterManager> Marching() =>
-            World.BattleCharacters.GetComponentsInChildren<CharacterManager>().Where(c => c.owner == OwnerDatas.Owner.player && c.state == 1).ToList();
+        List<CharacterManager> Marching(OwnerDatas.Owner owner = OwnerDatas.Owner.player) =>
+            World.BattleCharacters.GetComponentsInChildren<CharacterManager>().Where(c => c.owner == owner && c.state == 1).ToList();
 
         /// <summary>Presses a send button and returns the soldiers that set out.</summary>
         List<CharacterManager> Send(string button)
@@ -169,7 +169,7 @@ namespace Tests
             for (int f = 0; f < 900 && sent.Count == 0; f++)
             {
                 EngineLoop.Frame();
-                sent = World.BattleCharacters.GetComponentsInChildren<CharacterManager>().Where(c => c.owner == OwnerDatas.Owner.enemy1 && c.state == 1).ToList();
+                sent = Marching(OwnerDatas.Owner.enemy1);
             }
             Assert.True(Tower("2_15").is_attacked && Tower("14_15").is_attacked);
             Assert.All(sent, c => Assert.Equal(Tower("14_15").gameObject, c.target_tower));
