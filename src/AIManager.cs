@@ -515,8 +515,8 @@ public class AIManager : MonoBehaviour {
 
                 int count = 0;
                 float total_hp = 0;
-                float total_enemy_hp = 0;
-                float enemy_hp2 = 0;
+                float chosen_total_hp = 0;
+                float own_battle_hp = 0;
                 target_tower = null;
                 foreach (var tmp_tower in no_target_tower_from_enemy) {
                     count = tmp_tower.Value.Count;
@@ -525,35 +525,35 @@ public class AIManager : MonoBehaviour {
                         continue;
                     }
                     enemy_hp = tmp_tower.Key.hp;
-                    enemy_hp2 = 0;
+                    own_battle_hp = 0;
                     total_hp = 0;
-                    string hnkn = string.Empty;
+                    string tower_names = string.Empty;
                     foreach (TowerManager to_tower in tmp_tower.Value) {
                         total_hp = total_hp + to_tower.hp;
-                        hnkn = hnkn + to_tower.name + " ";
+                        tower_names = tower_names + to_tower.name + " ";
                     }
 
                     // まだ該当タワー内に自分の戦闘値が残ってる場合は、戦闘値から相手の合計を求める
                     if (tmp_tower.Key.is_attacked) {
                         // 再設定
                         if (tmp_tower.Key.battle_hps.ContainsKey(ai_owner)) {
-                            enemy_hp2 = tmp_tower.Key.battle_hps[ai_owner];
+                            own_battle_hp = tmp_tower.Key.battle_hps[ai_owner];
                         }
 
                         // 相手の合計HPを考える
                         enemy_hp = 0;
-                        foreach (var battle_tower in tmp_tower.Key.battle_hps) {
-                            if (battle_tower.Key != ai_owner) {
-                                enemy_hp += battle_tower.Value;
+                        foreach (var owner_hp in tmp_tower.Key.battle_hps) {
+                            if (owner_hp.Key != ai_owner) {
+                                enemy_hp += owner_hp.Value;
                             }
                         }
                     }
 
                     // AIの送る対象数の合計値で、総合力を判定、自分の戦闘値値は相手にカウントしない
-                    if (enemy_hp - enemy_hp2 < total_hp - 30 && total_enemy_hp < total_hp - 30) {
+                    if (enemy_hp - own_battle_hp < total_hp - 30 && chosen_total_hp < total_hp - 30) {
                         target_tower = tmp_tower.Key;
-                        total_enemy_hp = total_hp;
-                        send_chara_per = getSendCharaPer(total_enemy_hp, tmp_tower.Key.hp);
+                        chosen_total_hp = total_hp;
+                        send_chara_per = getSendCharaPer(chosen_total_hp, tmp_tower.Key.hp);
                     }
                 }
                 if (target_tower != null) {
@@ -601,12 +601,12 @@ public class AIManager : MonoBehaviour {
         RaycastHit2D[] hits = Physics2D.BoxCastAll(main_object_pos, Vector2.one * 0.05f, deg_angle, dir_nm, Vector2.Distance(target_object_pos, main_object_pos), 1 << LayerMask.NameToLayer("Maps"));
 
         // 途中に番号1のマップチップがある場合は、ブロックしていると判定
-        foreach (RaycastHit2D h_n in hits) {
-            if (h_n) {
+        foreach (RaycastHit2D hit in hits) {
+            if (hit) {
                 // Only the chip number modulo 1000 matters; a remainder of 1 blocks the path.
                 // Every hit is assumed to have a MapChipData.
-                int nm = h_n.collider.gameObject.GetComponent<MapChipData>().num % 1000;
-                switch (nm) {
+                int chip_code = hit.collider.gameObject.GetComponent<MapChipData>().num % 1000;
+                switch (chip_code) {
                     case 1:
                         return true;
                     default:
@@ -628,9 +628,9 @@ public class AIManager : MonoBehaviour {
         if (battle_hps.ContainsKey(my_tower.owner)) {
             my_hp = battle_hps[my_tower.owner];
         }
-        foreach (KeyValuePair<OwnerDatas.Owner, float> tmp_tower in battle_hps) {
-            if (tmp_tower.Key != my_tower.owner) {
-                enemy_hp += tmp_tower.Value;
+        foreach (KeyValuePair<OwnerDatas.Owner, float> owner_hp in battle_hps) {
+            if (owner_hp.Key != my_tower.owner) {
+                enemy_hp += owner_hp.Value;
             }
         }
 

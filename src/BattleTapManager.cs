@@ -25,7 +25,7 @@ public class BattleTapManager : MonoBehaviour
     private float send_per = 50f;
     private float wait_send_per = 1f;
     private int tap_select_wait = 0;
-    private List<string> select_towers_bool = new List<string>();
+    private List<string> lost_tower_names = new List<string>();
 
     private void Awake() {
         battle_manager = GetComponent<ButtleManager> ();
@@ -40,7 +40,7 @@ public class BattleTapManager : MonoBehaviour
     private void OnEnable() {
         select_towers.Clear ();
         target_circles.Clear ();
-        select_towers_bool.Clear();
+        lost_tower_names.Clear();
         enemy_circle.SetActive(false);
         send_per_text.gameObject.SetActive(false);
         SendButtons.SetActive (false);
@@ -67,22 +67,22 @@ public class BattleTapManager : MonoBehaviour
             }
 
             // Cave and warp towers that change owner while selected are tracked by name in
-            // select_towers_bool; when one comes back to the player the lines are recalculated so
+            // lost_tower_names; when one comes back to the player the lines are recalculated so
             // its cave or warp state refreshes.
             if(select_tower != null && select_towers.Count > 0) {
-                bool b = false;
+                bool regained = false;
                 foreach(GameObject sel_object in select_towers) {
                     if(sel_object.GetComponent<TowerManager>().tower_type == GameManager.TowerType.cave || sel_object.GetComponent<TowerManager>().tower_type == GameManager.TowerType.warp) {
-                        if(sel_object.GetComponent<TowerManager>().owner != OwnerDatas.Owner.player && !select_towers_bool.Contains(sel_object.name)) {
-                            select_towers_bool.Add(sel_object.name);
+                        if(sel_object.GetComponent<TowerManager>().owner != OwnerDatas.Owner.player && !lost_tower_names.Contains(sel_object.name)) {
+                            lost_tower_names.Add(sel_object.name);
                         }
-                        else if(sel_object.GetComponent<TowerManager>().owner == OwnerDatas.Owner.player && select_towers_bool.Contains(sel_object.name)) {
-                            select_towers_bool.Remove(sel_object.name);
-                            b = true;
+                        else if(sel_object.GetComponent<TowerManager>().owner == OwnerDatas.Owner.player && lost_tower_names.Contains(sel_object.name)) {
+                            lost_tower_names.Remove(sel_object.name);
+                            regained = true;
                         }
                     }
                 }
-                if(b) {
+                if(regained) {
                     setTargetCircleRotateForTap();
                 }
             }
@@ -272,7 +272,7 @@ public class BattleTapManager : MonoBehaviour
         enemy_circle.SetActive(false);
         send_per_text.gameObject.SetActive(false);
         select_towers.Clear();
-        select_towers_bool.Clear();
+        lost_tower_names.Clear();
     }
 
     /// <summary>

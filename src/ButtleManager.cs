@@ -369,7 +369,7 @@ public class ButtleManager : MonoBehaviour {
         g.GetComponent<TowerManager>().damage_bar = bar.GetComponent<GaugeManager>();
         // The z value is set to 0 so the bar instantiated at a world position sits on the canvas
         // plane.
-        var pos = (Vector3)bar.GetComponent<RectTransform>().localPosition;
+        var pos = bar.GetComponent<RectTransform>().localPosition;
         pos.z = 0;
         bar.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
         bar.GetComponent<RectTransform>().localPosition = pos;
@@ -397,19 +397,19 @@ public class ButtleManager : MonoBehaviour {
 	public CharacterManager createCharacter(GameObject g, OwnerDatas.Owner owner, float hp)
 	{
         Vector2 visiSize = g.GetComponent<SpriteRenderer>().bounds.size / 2;
-        float per = 0f;
+        float plus_y = 0f;
         // The zoom factor scales the thresholds so units behave the same at any field size.
         float size = BattleMainObject.transform.localScale.x;
         if(visiSize.y >= 0.47f * size)
         {
             visiSize.y = 0.32f * size;
-            per = -0.16f * size;
+            plus_y = -0.16f * size;
         }
 
 		float dif_x = UnityEngine.Random.Range (-visiSize.x, visiSize.x);
 		float dif_y = UnityEngine.Random.Range (-visiSize.y, visiSize.y);
 
-        var character = ObjectPool.instance.GetGameObject(Character_Prefab, new Vector2(g.transform.position.x + dif_x, g.transform.position.y + dif_y + per), Quaternion.identity);
+        var character = ObjectPool.instance.GetGameObject(Character_Prefab, new Vector2(g.transform.position.x + dif_x, g.transform.position.y + dif_y + plus_y), Quaternion.identity);
 		character.transform.SetParent (Character_parent.transform);
 		character.transform.localScale = new Vector3 (0.6f, 0.6f, 1f);
 		var script = character.GetComponent<CharacterManager> ();
@@ -432,8 +432,7 @@ public class ButtleManager : MonoBehaviour {
         monster.transform.localPosition = new Vector3(0, 0.32f, 0f);
         monster.transform.localScale = new Vector3(1f, 1f, 1f);
 
-        var script = monster.GetComponent<MonsterManager>();
-        return script;
+        return monster.GetComponent<MonsterManager>();
     }
 
     public AimCircleManager createAimCircle(GameObject g)
@@ -458,9 +457,7 @@ public class ButtleManager : MonoBehaviour {
 
 	public GameObject bombEffect(Vector2 pos)
     {
-        var effect = ObjectPool.instance.GetGameObject(EffectBomb, pos, Quaternion.identity);
-
-        return effect;
+        return ObjectPool.instance.GetGameObject(EffectBomb, pos, Quaternion.identity);
     }
 
     public void bloomEffect(Vector2 pos, Sprite sprite, OwnerDatas.Owner owner)
@@ -475,7 +472,7 @@ public class ButtleManager : MonoBehaviour {
 
     public void attackMonsterEffect(Vector2 pos, OwnerDatas.Owner owner)
     {
-        var effect = ObjectPool.instance.GetGameObject(EffectMonsterAttack, pos, Quaternion.identity);
+        ObjectPool.instance.GetGameObject(EffectMonsterAttack, pos, Quaternion.identity);
     }
 
     public GameObject attackTowerEffect(Vector2 pos)
@@ -623,7 +620,7 @@ public class ButtleManager : MonoBehaviour {
     /// </summary>
     private float fieldSize()
     {
-        float num = 0f;
+        float zoom = 0f;
         int min_x = 0;
         int max_x = 0;
         int min_y = 0;
@@ -680,8 +677,8 @@ public class ButtleManager : MonoBehaviour {
         int center_x = GameManager.tile_num_x / 2;
         int center_y = GameManager.tile_num_y / 2;
 
-        int max_x1 = 0;
-        int max_y1 = 0;
+        int extent_x = 0;
+        int extent_y = 0;
 
         // The bounds become distances from the centre; the larger distance on each axis sets the
         // needed extent.
@@ -692,45 +689,45 @@ public class ButtleManager : MonoBehaviour {
 
         if (Math.Abs(min_x) > Math.Abs(max_x))
         {
-            max_x1 = Math.Abs(min_x);
+            extent_x = Math.Abs(min_x);
         }
         else
         {
-            max_x1 = Math.Abs(max_x);
+            extent_x = Math.Abs(max_x);
         }
         if (Math.Abs(min_y) > Math.Abs(max_y))
         {
-            max_y1 = Math.Abs(min_y);
+            extent_y = Math.Abs(min_y);
         }
         else
         {
-            max_y1 = Math.Abs(max_y);
+            extent_y = Math.Abs(max_y);
         }
 
         // A zero extent would divide by zero; in float this gives infinity, which the clamp below
         // turns into 2.
-        float x1 = (float)center_x / (float)max_x1;
-        float x2 = (float)center_y / (float)max_y1;
+        float zoom_x = (float)center_x / (float)extent_x;
+        float zoom_y = (float)center_y / (float)extent_y;
 
-        if (x1 < x2)
+        if (zoom_x < zoom_y)
         {
-            num = x1;
+            zoom = zoom_x;
         }
         else
         {
-            num = x2;
+            zoom = zoom_y;
         }
 
-        if (num <= 1f)
+        if (zoom <= 1f)
         {
-            num = 1f;
+            zoom = 1f;
         }
-        else if (num >= 2f)
+        else if (zoom >= 2f)
         {
-            num = 2f;
+            zoom = 2f;
         }
 
-        return num;
+        return zoom;
     }
 
     /// <summary>

@@ -132,17 +132,15 @@ public class CharacterManager : OwnerDatas
         target_pos.x += Random.Range(-0.16f, 0.16f);
         target_pos.y += Random.Range(-0.16f, 0.16f);
 
-        Vector2 relativePos = target_pos - gameObject.transform.position;
-
         // The control point sits 30% of the way to the target with jitter, so the Catmull-Rom path
         // bends slightly instead of running straight.
-        Vector3 now_pos = Vector3.Lerp(gameObject.transform.position, target_pos,0.3f);
-        now_pos.x += Random.Range(-0.2f, 0.2f);
-        now_pos.y += Random.Range(-0.2f, 0.2f);
+        Vector3 control_pos = Vector3.Lerp(gameObject.transform.position, target_pos,0.3f);
+        control_pos.x += Random.Range(-0.2f, 0.2f);
+        control_pos.y += Random.Range(-0.2f, 0.2f);
 
         Vector3[] paths =
         {
-            now_pos,
+            control_pos,
             target_pos,
         };
 
@@ -311,27 +309,27 @@ public class CharacterManager : OwnerDatas
 
         float x;
         float y;
-        float spec = 0.16f*mag;
+        float step = 0.16f*mag;
 
         if (random >= 0f && random < 25f)
         {
-            x = spec;
+            x = step;
             y = 0f;
         }
         else if (random >= 25f && random < 50f)
         {
-            x = -spec;
+            x = -step;
             y = 0f;
         }
         else if (random >= 50f && random < 75f)
         {
             x = 0;
-            y = spec;
+            y = step;
         }
         else
         {
             x = 0;
-            y = -spec;
+            y = -step;
         }
 
         Vector2 new_pos = new Vector2(gameObject.transform.position.x + x, gameObject.transform.position.y + y);
@@ -536,15 +534,15 @@ public class CharacterManager : OwnerDatas
             }
         }
 
-        Vector2 old_pos = transform.position;
+        Vector2 prev_pos = transform.position;
         string old_anim = null;
         tween = transform.DOPath(paths, 3.5f, PathType.CatmullRom).SetEase(Ease.Linear).OnUpdate(()=> {
             if (gameObject.activeSelf)
             {
                 // Facing follows the actual motion since the last frame, and a trigger fires only
                 // when the direction bucket changes.
-                changeAnimOldPos(old_pos, ref old_anim);
-                old_pos = transform.position;
+                changeAnimOldPos(prev_pos, ref old_anim);
+                prev_pos = transform.position;
             }
         }).OnComplete(()=> {
             if (gameObject.activeSelf)
@@ -682,16 +680,16 @@ public class CharacterManager : OwnerDatas
 
     IEnumerator _damageCharacter()
     {
-        Color tmp_color = new Color(1f, 1f, 1f, 1f);
+        Color restore_color = new Color(1f, 1f, 1f, 1f);
         // If the sprite is already red from an overlapping flash, white is restored afterwards
         // instead of keeping red.
         if (sprite.color != (new Color(1f, 0f, 0f, 1f)))
         {
-            tmp_color = sprite.color;
+            restore_color = sprite.color;
         }
         sprite.color = new Color(1f, 0f, 0f, 1f);
         yield return new WaitForSeconds(0.1f);
-        sprite.color = tmp_color;
+        sprite.color = restore_color;
         yield return new WaitForSeconds(0.1f);
     }
 

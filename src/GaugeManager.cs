@@ -101,11 +101,11 @@ public class GaugeManager : MonoBehaviour {
     /// Places the label at radius 45, at the midpoint between the previous fill end and this one,
     /// measured from the top. Fills 0.3 and 0 give -54°, which puts it at about (-36.4, 26.5).
     /// </summary>
-    Vector2 setTextPos( float fill, float all_fill ) {
+    Vector2 setTextPos( float fill, float bef_fill ) {
         float per_deg = -360 * fill;
-        float all_per_deg = -360 * all_fill;
+        float bef_per_deg = -360 * bef_fill;
         float length = 45;
-        float res_rad = ((per_deg + all_per_deg) / 2) * 0.017453293f;
+        float res_rad = ((per_deg + bef_per_deg) / 2) * Mathf.Deg2Rad;
         float px = Mathf.Sin(res_rad) * length;
         float py = Mathf.Cos(res_rad) * length;
         // A total_hp of 0 makes the fill NaN; the label then falls back to (45, 45).

@@ -21,9 +21,9 @@ public class HP_Text : MonoBehaviour
     /// Rounds to the nearest whole number, with halves going to the even one, e.g. 2.5 shows 2 and
     /// 3.5 shows 4.
     /// </summary>
-    public void changeText(float text)
+    public void changeText(float hp)
     {
-        hp_text.text = Mathf.RoundToInt(text).ToString();
+        hp_text.text = Mathf.RoundToInt(hp).ToString();
 
     }
 
@@ -33,36 +33,35 @@ public class HP_Text : MonoBehaviour
     /// </summary>
     public void changeColor(OwnerDatas.Owner owner)
     {
-        // Despite the name, this is opaque white, used as a light outline behind dark text.
-        Color transparent = new Color(1, 1, 1, 1);
-        Color unvisible = new Color(0.29411766f, 0.29411766f, 0.29411766f, 1);
+        Color white_outline = new Color(1, 1, 1, 1);
+        Color grey_outline = new Color(0.29411766f, 0.29411766f, 0.29411766f, 1);
 
 
         switch (owner)
         {
             case OwnerDatas.Owner.none:
                 hp_text.color = new Color(1, 1, 1, 1);
-                hp_text.GetComponent<Outline>().effectColor = unvisible;
+                hp_text.GetComponent<Outline>().effectColor = grey_outline;
                 break;
             case OwnerDatas.Owner.player:
                 hp_text.color = new Color(0, 0, 1, 1);
-                hp_text.GetComponent<Outline>().effectColor = transparent;
+                hp_text.GetComponent<Outline>().effectColor = white_outline;
                 break;
             case OwnerDatas.Owner.enemy1:
                 hp_text.color = new Color(1, 0, 0, 1);
-                hp_text.GetComponent<Outline>().effectColor = transparent;
+                hp_text.GetComponent<Outline>().effectColor = white_outline;
                 break;
             case OwnerDatas.Owner.enemy2:
                 hp_text.color = new Color(0, 1, 0, 1);
-                hp_text.GetComponent<Outline>().effectColor = unvisible;
+                hp_text.GetComponent<Outline>().effectColor = grey_outline;
                 break;
             case OwnerDatas.Owner.enemy3:
                 hp_text.color = new Color(1, 1, 0, 1);
-                hp_text.GetComponent<Outline>().effectColor = unvisible;
+                hp_text.GetComponent<Outline>().effectColor = grey_outline;
                 break;
             case OwnerDatas.Owner.enemy4:
                 hp_text.color = new Color(1, 0, 1, 1);
-                hp_text.GetComponent<Outline>().effectColor = transparent;
+                hp_text.GetComponent<Outline>().effectColor = white_outline;
                 break;
             // Unlisted owners keep the text and outline colours they already had.
             default:

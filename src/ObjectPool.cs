@@ -36,23 +36,23 @@ public class ObjectPool : MonoBehaviour
 			pooledGameObjects.Add(instanceID, new List<GameObject>());
 		}
 		List<GameObject> list = pooledGameObjects[instanceID];
-		GameObject gameObject = null;
+		GameObject pooledObject = null;
 		for (int i = 0; i < list.Count; i++)
 		{
-			gameObject = list[i];
+			pooledObject = list[i];
 			// Reuses the first inactive copy. The list grows only when every copy is in use.
-			if (!gameObject.activeInHierarchy)
+			if (!pooledObject.activeInHierarchy)
 			{
-				gameObject.transform.position = position;
-				gameObject.transform.rotation = rotation;
-				gameObject.SetActive(value: true);
-				return gameObject;
+				pooledObject.transform.position = position;
+				pooledObject.transform.rotation = rotation;
+				pooledObject.SetActive(value: true);
+				return pooledObject;
 			}
 		}
-		gameObject = UnityEngine.Object.Instantiate(prefab, position, rotation);
-		gameObject.transform.SetParent(base.transform);
-		list.Add(gameObject);
-		return gameObject;
+		pooledObject = UnityEngine.Object.Instantiate(prefab, position, rotation);
+		pooledObject.transform.SetParent(base.transform);
+		list.Add(pooledObject);
+		return pooledObject;
 	}
 
 	public void ReleaseGameObject(GameObject go)

@@ -1,12 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Placement marker; i counts overlapping map chips whose type code is 1, and any such overlap
+/// Placement marker; blocking_count counts overlapping map chips whose type code is 1, and any such overlap
 /// marks the spot as blocked.
 /// </summary>
 public class TargetLineManager : MonoBehaviour
 {
-    int i;
+    int blocking_count;
     BattleTapManager battle_tap_manager;
     public bool is_collision = false;       // マップと当たり判定が発生しているか
     public bool is_cave = false;            // 洞窟の中にいるか
@@ -20,11 +20,11 @@ public class TargetLineManager : MonoBehaviour
 
     void OnEnable()
     {
-        i = 0;
+        blocking_count = 0;
         is_collision = false;
         is_cave = false;
         is_warp = false;
-        // i restarts at zero on each enable, since trigger exits during disable may not arrive to
+        // blocking_count restarts at zero on each enable, since trigger exits during disable may not arrive to
         // balance earlier enters.
         old_scale = this.transform.localScale;
     }
@@ -44,10 +44,10 @@ public class TargetLineManager : MonoBehaviour
         }
         var data = collider.GetComponent<MapChipData>();
         // Only the last three digits select the chip type; e.g. 2001 and 1 both count as type 1.
-        int num = (int)data.num % 1000;
+        int num = data.num % 1000;
         if (num == 1)
         {
-            i++;
+            blocking_count++;
         }
     }
 
@@ -62,10 +62,10 @@ public class TargetLineManager : MonoBehaviour
             return;
         }
         var data = collider.GetComponent<MapChipData>();
-        int num = (int)data.num % 1000;
+        int num = data.num % 1000;
         if (num == 1)
         {
-            i--;
+            blocking_count--;
         }
     }
 
@@ -74,7 +74,7 @@ public class TargetLineManager : MonoBehaviour
     {
         // Cave or warp overrides blocking: the marker stays white and is_collision false even
         // while overlapping.
-        if (i > 0 && !is_cave && !is_warp)
+        if (blocking_count > 0 && !is_cave && !is_warp)
         {
             this.GetComponent<SpriteRenderer>().color = new Color(1, 0, 0, 1);
             is_collision = true;

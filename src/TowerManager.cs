@@ -109,7 +109,7 @@ public class TowerManager : OwnerDatas {
     /// <summary>
     /// 怪獣の攻撃対象
     /// </summary>
-    private CharacterManager c;
+    private CharacterManager attack_target;
 
     /// <summary>
     /// Awake is called when the script instance is being loaded.
@@ -290,7 +290,6 @@ public class TowerManager : OwnerDatas {
         if (o == Owner.none) {
             return;
         }
-        float setHp;
         // HP below 1 is forced to -1 so that the ceiling further down gives zero or fewer soldiers
         // and the remove branch clears the list.
         if (hp_data < 1) {
@@ -305,8 +304,7 @@ public class TowerManager : OwnerDatas {
         }
         if (count_after > count_before) {
             for (int i = 0; i < count_after - count_before; i++) {
-                setHp = 0;
-                charas.Add(battle_manager.createCharacter(this.gameObject, o, setHp));
+                charas.Add(battle_manager.createCharacter(this.gameObject, o, 0));
             }
         } else if (count_after < count_before) {
             // Removal runs from the end, so removing an element never shifts an index that is
@@ -867,30 +865,30 @@ public class TowerManager : OwnerDatas {
         if (tower_type == GameManager.TowerType.summon) {
             // A target that was killed or hidden during the monster's lunge is dropped so the
             // callback does not hit it.
-            if (is_tower_attack_animation && c != null && c.gameObject.activeSelf == false) {
-                c = null;
+            if (is_tower_attack_animation && attack_target != null && attack_target.gameObject.activeSelf == false) {
+                attack_target = null;
             }
             if (aim_circle.targets.Count > 0 && !is_tower_attack_animation) {
                 int index = Random.Range(0, aim_circle.targets.Count);
-                c = aim_circle.targets[index];
+                attack_target = aim_circle.targets[index];
                 if (!is_tower_attack_animation) {
                     tween.Kill(false);
                     is_tower_attack_animation = true;
-                    monster.changeAnim(c.transform.position);
-                    tween = monster.transform.DOMove(c.transform.position, 0.2f).SetEase(Ease.Linear).OnComplete(() => {
+                    monster.changeAnim(attack_target.transform.position);
+                    tween = monster.transform.DOMove(attack_target.transform.position, 0.2f).SetEase(Ease.Linear).OnComplete(() => {
                         battle_manager.attackMonsterEffect(monster.transform.position, owner);
                         // Damage only lands on a target that is still active and moving when the
                         // lunge reaches it.
-                        if (c != null && c.gameObject.activeSelf && c.state == 1) {
+                        if (attack_target != null && attack_target.gameObject.activeSelf && attack_target.state == 1) {
                             // 攻撃時のSEはここで鳴らしている
-                            c.decHP(2);
-                            c.damageCharacter();
+                            attack_target.decHP(2);
+                            attack_target.damageCharacter();
                             battle_manager.game_manager.OnSE(battle_manager.monster_attack_se);
                         }
                         tween = monster.transform.DOLocalMove(base_pos, 0.5f).SetEase(Ease.Linear).OnComplete(() => {
                             monster.changeAnimDown();
                             is_tower_attack_animation = false;
-                            c = null;
+                            attack_target = null;
                         });
                     });
                 }
@@ -901,19 +899,19 @@ public class TowerManager : OwnerDatas {
             tween.Kill(false);
             is_tower_attack_animation = true;
             int index = Random.Range(0, aim_circle.targets.Count);
-            c = aim_circle.targets[index];
+            attack_target = aim_circle.targets[index];
             // こっちはタワーに攻撃を受けた時に別所属に移動してしまうから、ただのエフェクトだから良いが、モンスターは死なないからOK
             GameObject target_effect = battle_manager.attackTowerEffect(base.gameObject.transform.position);
-            Vector3 new_pos = Vector3.Slerp(base.gameObject.transform.position, c.transform.position, 0.9f);
+            Vector3 new_pos = Vector3.Slerp(base.gameObject.transform.position, attack_target.transform.position, 0.9f);
             // The effect flies for just one frame's time after a 0.3 s delay, and ends at 90% of
             // the way to the soldier.
             tween = target_effect.transform.DOMove(new_pos, Time.deltaTime).SetEase(Ease.Linear).SetDelay(0.3f).OnComplete(() => {
 
                 //neutralの状態で攻撃を続けて間違えて相手のタワーの色に変わっても、血の量が同じでちゃんとそのまま消える。↑のタイミングの問題だった。
-                if (c.gameObject.activeSelf && c.state == 1) {
+                if (attack_target.gameObject.activeSelf && attack_target.state == 1) {
                     // 攻撃時のSEはここで鳴らしている
-                    c.decHP(1);
-                    c.damageCharacter();
+                    attack_target.decHP(1);
+                    attack_target.damageCharacter();
                     battle_manager.game_manager.OnSE(battle_manager.tower_attack_se);
                 }
                 is_tower_attack_animation = false;
