@@ -188,8 +188,7 @@ public class GameManager : MonoBehaviour {
         coin_text.text = GameData.coin.ToString();
     }
     public void saveData() {
-        int state_num = GameData.stage_state.Count;
-        ES2.Save<int>(state_num, "SAVE?tag=stage_state_num");
+        ES2.Save<int>(GameData.stage_state.Count, "SAVE?tag=stage_state_num");
 
         foreach ( var pair in GameData.stage_state ) {
             ES2.Save<string, bool>(pair.Value, "SAVE?tag=stage_state_" + pair.Key);
@@ -216,32 +215,32 @@ public class GameManager : MonoBehaviour {
 
         MapJsonData map_json = JsonUtility.FromJson<MapJsonData>(json);
 
-        Color[] map_chips = spriteData.map_chip[(int)map_json.map_type].texture.GetPixels(
+        Color[] base_pixels = spriteData.map_chip[(int)map_json.map_type].texture.GetPixels(
             (int)spriteData.map_chip[(int)map_json.map_type].textureRect.x,
             (int)spriteData.map_chip[(int)map_json.map_type].textureRect.y,
             (int)spriteData.map_chip[(int)map_json.map_type].textureRect.width,
             (int)spriteData.map_chip[(int)map_json.map_type].textureRect.height);
 
-        Debug.Log("color:" + map_chips[1]);
+        Debug.Log("color:" + base_pixels[1]);
 
         for ( int y = 0; y < 30; ++y ) {
             for ( int x = 0; x < 20; ++x ) {
-                texture.SetPixels(32 * x, 32 * y, (int)spriteData.map_chip[(int)map_json.map_type].textureRect.width, (int)spriteData.map_chip[(int)map_json.map_type].textureRect.height, map_chips);
+                texture.SetPixels(32 * x, 32 * y, (int)spriteData.map_chip[(int)map_json.map_type].textureRect.width, (int)spriteData.map_chip[(int)map_json.map_type].textureRect.height, base_pixels);
             }
         }
 
-        int map_number;
+        int chip_id;
 
         for ( int i = 0; i < map_json.m_t.Length; ++i ) {
             // The chip index is the type's base number plus the map chip offset plus the stored
             // index.
-            map_number = map_chip_master.getMapNumber(map_json.map_type) + map_chip_master.map_number + map_json.m_i[i];
+            chip_id = map_chip_master.getMapNumber(map_json.map_type) + map_chip_master.map_number + map_json.m_i[i];
 
             Vector2 pos = getTileNameToVector(map_json.m_t[i]);
 
-            for ( int y = 0; y < MapChipMasterData.map_chip[map_json.map_type][map_number].sprite.textureRect.height; ++y ) {
-                for ( int x = 0; x < MapChipMasterData.map_chip[map_json.map_type][map_number].sprite.textureRect.width; ++x ) {
-                    Color chip = MapChipMasterData.map_chip[map_json.map_type][map_number].sprite.texture.GetPixel((int)MapChipMasterData.map_chip[map_json.map_type][map_number].sprite.textureRect.x + x, (int)MapChipMasterData.map_chip[map_json.map_type][map_number].sprite.textureRect.y + y );
+            for ( int y = 0; y < MapChipMasterData.map_chip[map_json.map_type][chip_id].sprite.textureRect.height; ++y ) {
+                for ( int x = 0; x < MapChipMasterData.map_chip[map_json.map_type][chip_id].sprite.textureRect.width; ++x ) {
+                    Color chip = MapChipMasterData.map_chip[map_json.map_type][chip_id].sprite.texture.GetPixel((int)MapChipMasterData.map_chip[map_json.map_type][chip_id].sprite.textureRect.x + x, (int)MapChipMasterData.map_chip[map_json.map_type][chip_id].sprite.textureRect.y + y );
                     // Fully transparent pixels keep the base tile. Partly transparent ones are
                     // blended over the base tile pixel at the same offset; at alpha 0.5, each
                     // channel is half chip, half base.
@@ -261,13 +260,13 @@ public class GameManager : MonoBehaviour {
             }
         }
         for ( int i = 0; i < map_json.b_t.Length; ++i ) {
-            map_number = map_chip_master.getMapNumber(map_json.map_type) + map_chip_master.build_number + map_json.b_i[i];
+            chip_id = map_chip_master.getMapNumber(map_json.map_type) + map_chip_master.build_number + map_json.b_i[i];
 
             Vector2 pos = getTileNameToVector(map_json.b_t[i]);
 
-            for ( int y = 0; y < MapChipMasterData.build_chip[map_json.map_type][map_number].sprite.textureRect.height; ++y ) {
-                for ( int x = 0; x < MapChipMasterData.build_chip[map_json.map_type][map_number].sprite.textureRect.width; ++x ) {
-                    Color chip = MapChipMasterData.build_chip[map_json.map_type][map_number].sprite.texture.GetPixel((int)MapChipMasterData.build_chip[map_json.map_type][map_number].sprite.textureRect.x + x, (int)MapChipMasterData.build_chip[map_json.map_type][map_number].sprite.textureRect.y + y);
+            for ( int y = 0; y < MapChipMasterData.build_chip[map_json.map_type][chip_id].sprite.textureRect.height; ++y ) {
+                for ( int x = 0; x < MapChipMasterData.build_chip[map_json.map_type][chip_id].sprite.textureRect.width; ++x ) {
+                    Color chip = MapChipMasterData.build_chip[map_json.map_type][chip_id].sprite.texture.GetPixel((int)MapChipMasterData.build_chip[map_json.map_type][chip_id].sprite.textureRect.x + x, (int)MapChipMasterData.build_chip[map_json.map_type][chip_id].sprite.textureRect.y + y);
                     if ( chip.a == 0 ) {
                         continue;
                     }
@@ -278,14 +277,14 @@ public class GameManager : MonoBehaviour {
                         chip = b * (1f - chip.a) + chip * chip.a;
                         chip.a = 1f;
                     }
-                    if (map_json.o[i] != 0 ) {
-                        Color bef_chip = colorData.character_color[(int)map_json.o[i]];
+                    if (map_json.o[i] != OwnerDatas.Owner.none ) {
+                        Color owner_color = colorData.character_color[(int)map_json.o[i]];
 
                         // Multiplies the chip by the owner color. A channel of 200/255 tinted with
                         // 128/255 gives about 100/255.
-                        float r = (chip.r * 255f) * ((bef_chip.r * 255) / 255f);
-                        float g = (chip.g * 255f) * ((bef_chip.g * 255) / 255f);
-                        float b = (chip.b * 255f) * ((bef_chip.b * 255) / 255f);
+                        float r = (chip.r * 255f) * ((owner_color.r * 255) / 255f);
+                        float g = (chip.g * 255f) * ((owner_color.g * 255) / 255f);
+                        float b = (chip.b * 255f) * ((owner_color.b * 255) / 255f);
 
                         chip = new Color(r / 255f, g / 255f, b / 255f, 1f);
                     }
@@ -316,13 +315,11 @@ public class GameManager : MonoBehaviour {
     }
 
     public void goReview() {
-        string url = string.Empty;
-        url = "https://play.google.com/store/apps/details?id=jp.co.obmebex.encampmenthero";
+        string url = "https://play.google.com/store/apps/details?id=jp.co.obmebex.encampmenthero";
         Application.OpenURL(url);
     }
     public void others() {
         string url = "https://play.google.com/store/apps/developer?id=ObmeBex";
-        url = "https://play.google.com/store/apps/developer?id=ObmeBex";
         Application.OpenURL(url);
     }
 

@@ -134,21 +134,21 @@ public class MapEditWindow : MonoBehaviour
 
         // In paint modes slot 0 is the delete or remove button and the sprites start at slot 1,
         // which is why changeChip subtracts 1 from the button number.
-        int tmp_count = 0;
+        int slot_offset = 0;
         if (this.map_manager.editor_type == MapManager.EditorType.MapPaint)
         {
-            this.createButton(spriteData.deleteButton, tmp_count);
-            tmp_count++;
+            this.createButton(spriteData.deleteButton, slot_offset);
+            slot_offset++;
         }
         else if (this.map_manager.editor_type == MapManager.EditorType.ObjectPaint)
         {
-            this.createButton(spriteData.removeButton, tmp_count);
-            tmp_count++;
+            this.createButton(spriteData.removeButton, slot_offset);
+            slot_offset++;
         }
 
         for (int i = 0; i < sprites.Length; i++)
         {
-            this.createButton(sprites[i], i + tmp_count);
+            this.createButton(sprites[i], i + slot_offset);
         }
     }
 
@@ -156,38 +156,38 @@ public class MapEditWindow : MonoBehaviour
     {
         if (!this.buttons.ContainsKey(i))
         {
-            var tmp_button = (GameObject)Instantiate(MapEditButton_prefab);
+            var new_button = Instantiate(MapEditButton_prefab);
             // The button name is its slot index; OnButton and changeChip parse that name back into
             // a number.
-            tmp_button.name = i.ToString();
-            tmp_button.transform.SetParent(ScrollContents.transform);
-            tmp_button.GetComponent<RectTransform>().localPosition = new Vector3(1f, 1f, 1f);
-            tmp_button.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
-            buttons.Add(i, tmp_button.GetComponent<Button>());
+            new_button.name = i.ToString();
+            new_button.transform.SetParent(ScrollContents.transform);
+            new_button.GetComponent<RectTransform>().localPosition = new Vector3(1f, 1f, 1f);
+            new_button.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
+            buttons.Add(i, new_button.GetComponent<Button>());
         }
         buttons[i].gameObject.SetActive(true);
         buttons[i].transform.GetChild(0).GetComponent<Image>().sprite = sprite;
         buttons[i].transform.GetChild(0).GetComponent<Image>().SetNativeSize();
 
-        Vector2 tmp_size = buttons[i].transform.GetChild(0).GetComponent<RectTransform>().sizeDelta;
+        Vector2 icon_size = buttons[i].transform.GetChild(0).GetComponent<RectTransform>().sizeDelta;
         // Icons up to 32 units are doubled to 64; up to 64 stay native; larger ones are scaled
         // down on their longer side, e.g. 128x96 becomes 64x48. The 0.1 margin absorbs float
         // error.
-        if (tmp_size.x <= 32.1f && tmp_size.y <= 32.1f)
+        if (icon_size.x <= 32.1f && icon_size.y <= 32.1f)
         {
             buttons[i].transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(64f, 64f);
         }
-        else if (tmp_size.x <= 64.1f && tmp_size.y <= 64.1f)
+        else if (icon_size.x <= 64.1f && icon_size.y <= 64.1f)
         {
 
         }
-        else if(tmp_size.x >= tmp_size.y)
+        else if(icon_size.x >= icon_size.y)
         {
-            buttons[i].transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = tmp_size * (64f / tmp_size.x);
+            buttons[i].transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = icon_size * (64f / icon_size.x);
         }
         else
         {
-            buttons[i].transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = tmp_size * (64f / tmp_size.y);
+            buttons[i].transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = icon_size * (64f / icon_size.y);
         }
 
         if (map_manager.editor_type == MapManager.EditorType.ObjectPaint)
@@ -200,12 +200,12 @@ public class MapEditWindow : MonoBehaviour
             else
             {
                 buttons[i].transform.GetChild(1).gameObject.SetActive(true);
-                Vector2 tmp_num = new Vector2(0f, 0f);
+                Vector2 tile_footprint = new Vector2(0f, 0f);
                 // Sprite size in units times 100 divided by 32 gives the footprint in 32-pixel
                 // tiles, e.g. bounds 0.64 x 0.32 shows "2*1". This assumes 100 pixels per unit.
-                tmp_num.x = Mathf.RoundToInt(sprite.bounds.size.x * 100f / 32f);
-                tmp_num.y = Mathf.RoundToInt(sprite.bounds.size.y * 100f / 32f);
-                buttons[i].transform.GetChild(1).transform.GetChild(0).GetComponent<Text>().text = tmp_num.x.ToString() + "*" + tmp_num.y.ToString();
+                tile_footprint.x = Mathf.RoundToInt(sprite.bounds.size.x * 100f / 32f);
+                tile_footprint.y = Mathf.RoundToInt(sprite.bounds.size.y * 100f / 32f);
+                buttons[i].transform.GetChild(1).transform.GetChild(0).GetComponent<Text>().text = tile_footprint.x.ToString() + "*" + tile_footprint.y.ToString();
 
             }
         }
@@ -275,19 +275,19 @@ public class MapEditWindow : MonoBehaviour
     /// </summary>
     public void changeMap(string name)
     {
-        int num = int.Parse(name);
-        this.Map_Sprite.sprite = spriteData.maps[num];
-        this.map_manager.map_type = ((GameManager.MapType)System.Enum.ToObject(typeof(GameManager.MapType), num));
+        int map_index = int.Parse(name);
+        this.Map_Sprite.sprite = spriteData.maps[map_index];
+        this.map_manager.map_type = ((GameManager.MapType)System.Enum.ToObject(typeof(GameManager.MapType), map_index));
         this.map_manager.changeMapToAdapt();
     }
 
     private void changeChip(string name)
     {
-        int num = int.Parse(name);
+        int slot = int.Parse(name);
 
         if (this.map_manager.editor_type == MapManager.EditorType.MapPaint || this.map_manager.editor_type == MapManager.EditorType.MapDelete)
         {
-            if (num == 0)
+            if (slot == 0)
             {
                 // Button 0 switches to delete mode and keeps the chip that was last chosen.
                 this.map_manager.editor_type = MapManager.EditorType.MapDelete;
@@ -296,21 +296,21 @@ public class MapEditWindow : MonoBehaviour
             else
             {
                 this.map_manager.editor_type = MapManager.EditorType.MapPaint;
-                map_chip_data.sprite = MapChipMasterData.map_chip[map_manager.map_type][MapChipMasterData.map_chip_order[map_manager.map_type][num - 1]].sprite;
-                map_chip_data.num = MapChipMasterData.map_chip[map_manager.map_type][MapChipMasterData.map_chip_order[map_manager.map_type][num - 1]].id;
+                map_chip_data.sprite = MapChipMasterData.map_chip[map_manager.map_type][MapChipMasterData.map_chip_order[map_manager.map_type][slot - 1]].sprite;
+                map_chip_data.num = MapChipMasterData.map_chip[map_manager.map_type][MapChipMasterData.map_chip_order[map_manager.map_type][slot - 1]].id;
             }
         }
         else if (this.map_manager.editor_type == MapManager.EditorType.ObjectPaint || this.map_manager.editor_type == MapManager.EditorType.ObjectDelete)
         {
             // Pressing the chip that is already selected clears the selection and returns to
             // object paint mode.
-            if ((num == 0 ? 0 : MapChipMasterData.build_chip_order[map_manager.map_type][num - 1]) == map_chip_data.num)
+            if ((slot == 0 ? 0 : MapChipMasterData.build_chip_order[map_manager.map_type][slot - 1]) == map_chip_data.num)
             {
                 this.DeselectChip();
                 this.map_manager.editor_type = MapManager.EditorType.ObjectPaint;
                 return;
             }
-            if (num == 0)
+            if (slot == 0)
             {
                 this.map_manager.editor_type = MapManager.EditorType.ObjectDelete;
                 // num 0 marks remove mode, so pressing button 0 again goes through the deselect
@@ -321,8 +321,8 @@ public class MapEditWindow : MonoBehaviour
             else
             {
                 this.map_manager.editor_type = MapManager.EditorType.ObjectPaint;
-                map_chip_data.sprite = MapChipMasterData.build_chip[map_manager.map_type][MapChipMasterData.build_chip_order[map_manager.map_type][num - 1]].sprite;
-                map_chip_data.num = MapChipMasterData.build_chip[map_manager.map_type][MapChipMasterData.build_chip_order[map_manager.map_type][num - 1]].id;
+                map_chip_data.sprite = MapChipMasterData.build_chip[map_manager.map_type][MapChipMasterData.build_chip_order[map_manager.map_type][slot - 1]].sprite;
+                map_chip_data.num = MapChipMasterData.build_chip[map_manager.map_type][MapChipMasterData.build_chip_order[map_manager.map_type][slot - 1]].id;
             }
         }
 
@@ -337,8 +337,7 @@ public class MapEditWindow : MonoBehaviour
         switch (int.Parse(name))
         {
             case 0: //保存のやつ
-                string tmp_map_data = this.map_manager.CreateJsonData();
-                this.map_manager.saveMapToTemporary(tmp_map_data);
+                this.map_manager.saveMapToTemporary(this.map_manager.CreateJsonData());
                 message_window.gameObject.SetActive(true);
                 message_window.init(TextData.text_data[TextData.TextType.local_save_success][TextData.language]);
                 break;
@@ -361,10 +360,10 @@ public class MapEditWindow : MonoBehaviour
                     // is asked to test play first and the share flag is set for that run.
                     if (GameData.is_test_play_clear && !this.map_manager.is_change_map)
                     {
-                        string tmp_data = this.map_manager.CreateJsonData();
-                        this.map_manager.saveMapToTemporary(tmp_data);
+                        string map_json = this.map_manager.CreateJsonData();
+                        this.map_manager.saveMapToTemporary(map_json);
                         map_name_window.gameObject.SetActive(true);
-                        map_name_window.Init(tmp_data);
+                        map_name_window.Init(map_json);
                     }
                     else
                     {
@@ -428,21 +427,21 @@ public class MapEditWindow : MonoBehaviour
     /// </summary>
     private Sprite[] getMapChipSprite()
     { //MapChipMasterDateの配列をMapEditButtonに渡す用
-        var tmp_sprite = new Sprite[MapChipMasterData.map_chip[this.map_manager.map_type].Count];
-        for (var i = 0; i < tmp_sprite.Length; i++)
+        var sprites = new Sprite[MapChipMasterData.map_chip[this.map_manager.map_type].Count];
+        for (var i = 0; i < sprites.Length; i++)
         {
-            tmp_sprite[i] = MapChipMasterData.map_chip[this.map_manager.map_type][MapChipMasterData.map_chip_order[this.map_manager.map_type][i]].sprite;
+            sprites[i] = MapChipMasterData.map_chip[this.map_manager.map_type][MapChipMasterData.map_chip_order[this.map_manager.map_type][i]].sprite;
         }
-        return tmp_sprite;
+        return sprites;
     }
     private Sprite[] getBuildChipSprite()
     { //MapChipMasterDateの配列をMapEditButtonに渡す用
-        var tmp_sprite = new Sprite[MapChipMasterData.build_chip[this.map_manager.map_type].Count];
-        for (var i = 0; i < tmp_sprite.Length; i++)
+        var sprites = new Sprite[MapChipMasterData.build_chip[this.map_manager.map_type].Count];
+        for (var i = 0; i < sprites.Length; i++)
         {
-            tmp_sprite[i] = MapChipMasterData.build_chip[this.map_manager.map_type][MapChipMasterData.build_chip_order[this.map_manager.map_type][i]].sprite;
+            sprites[i] = MapChipMasterData.build_chip[this.map_manager.map_type][MapChipMasterData.build_chip_order[this.map_manager.map_type][i]].sprite;
         }
-        return tmp_sprite;
+        return sprites;
     }
 
     /// <summary>

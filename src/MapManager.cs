@@ -226,10 +226,10 @@ public class MapManager : MonoBehaviour {
 		// clears. For a building at 3_5, tiles in rows 5 and 6 stay hidden and row 7 is shown. The
 		// 0.1f guards the float comparison.
 		if (usedTileForBuilding.ContainsKey (map.name)) {
-			var tmp_chip = BuildingParent.transform.Find (usedTileForBuilding [map.name]).gameObject.GetComponent<MapChipData> ();
+			var building_chip = BuildingParent.transform.Find (usedTileForBuilding [map.name]).gameObject.GetComponent<MapChipData> ();
 		
 			var map_tile_pos = getTileNameToVector (map.name);
-			var old_tile_pos = getTileNameToVector (tmp_chip.name);
+			var old_tile_pos = getTileNameToVector (building_chip.name);
 			if (map_tile_pos.y + 0.1f < old_tile_pos.y + 2) {
 				map.SetActive (false);
 				return;
@@ -257,8 +257,7 @@ public class MapManager : MonoBehaviour {
 		if (!Parent.transform.Find(map_tile.name)) {
 			return;
 		}
-		GameObject chip = Parent.transform.Find(map_tile.name).gameObject;
-		chip.SetActive (false);
+		Parent.transform.Find(map_tile.name).gameObject.SetActive (false);
         is_change_map = true;
 
 	}
@@ -321,11 +320,11 @@ public class MapManager : MonoBehaviour {
 	/// (32,16) shifts it by (0.16, 0).
 	/// </summary>
 	void adjustPivot(){
-		Vector3 tmp = selected_map_chip.GetComponent<SpriteRenderer> ().sprite.pivot;
-		tmp.x -= 16;
-		tmp.y -= 16;
-		tmp.z = 0;
-		selected_map_chip.transform.localPosition += tmp / 100;
+		Vector3 offset = selected_map_chip.GetComponent<SpriteRenderer> ().sprite.pivot;
+		offset.x -= 16;
+		offset.y -= 16;
+		offset.z = 0;
+		selected_map_chip.transform.localPosition += offset / 100;
 	}
 
 	void changeBuildCollider () {
@@ -475,14 +474,14 @@ public class MapManager : MonoBehaviour {
 
 		selected_map_chip = BuildingParent.transform.Find (build_name).gameObject;
 
-		var chipdata = new Vector2 (0, 0);
-		chipdata.x = Mathf.RoundToInt ( selected_map_chip.GetComponent<SpriteRenderer>().sprite.bounds.size.x * 100 / 32) ;
-		chipdata.y = Mathf.RoundToInt ( selected_map_chip.GetComponent<SpriteRenderer>().sprite.bounds.size.y * 100 / 32) ;
+		var size = new Vector2 (0, 0);
+		size.x = Mathf.RoundToInt ( selected_map_chip.GetComponent<SpriteRenderer>().sprite.bounds.size.x * 100 / 32) ;
+		size.y = Mathf.RoundToInt ( selected_map_chip.GetComponent<SpriteRenderer>().sprite.bounds.size.y * 100 / 32) ;
 
 		var origin_pos = getTileNameToVector (selected_map_chip.name);
 
-		for (int i = 0; i < Mathf.RoundToInt (chipdata.y); i++) {
-			for (int j = 0; j < Mathf.RoundToInt (chipdata.x); j++) {
+		for (int i = 0; i < Mathf.RoundToInt (size.y); i++) {
+			for (int j = 0; j < Mathf.RoundToInt (size.x); j++) {
 				string key = (origin_pos.x + j).ToString () + "_" + (origin_pos.y + i).ToString ();
 				if (usedTileForBuilding.ContainsKey (key)) {
 					usedTileForBuilding.Remove (key);
@@ -605,7 +604,7 @@ public class MapManager : MonoBehaviour {
 			}
 
 			if (!pull) {
-				map = Instantiate (map_chip_prefab, new Vector2 (map_tile.transform.position.x, map_tile.transform.position.y), Quaternion.identity) as GameObject;
+				map = Instantiate (map_chip_prefab, new Vector2 (map_tile.transform.position.x, map_tile.transform.position.y), Quaternion.identity);
 				map.transform.SetParent (Parent.transform);
 			} else {
 				map.transform.position = new Vector2 (map_tile.transform.position.x, map_tile.transform.position.y);
@@ -673,8 +672,8 @@ public class MapManager : MonoBehaviour {
 				} else {
 					
 					//ここに入るという事は、テクスチャを変えなければならないという事
-					var tmp_num = child.GetComponent<MapChipData> ().num % 100;
-					var now_num = map_chip_master.map_number + map_chip_master.getMapNumber (map_type) + tmp_num;
+					var type_num = child.GetComponent<MapChipData> ().num % 100;
+					var now_num = map_chip_master.map_number + map_chip_master.getMapNumber (map_type) + type_num;
 					child.GetComponent<MapChipData> ().num = now_num;
 					child.GetComponent<MapChipData> ().sprite = MapChipMasterData.map_chip [map_type] [now_num].sprite;
 					child.GetComponent<SpriteRenderer>().sprite = child.GetComponent<MapChipData> ().sprite;
@@ -698,8 +697,8 @@ public class MapManager : MonoBehaviour {
 				} else {
 
 					//ここに入るという事は、テクスチャを変えなければならないという事
-					var tmp_num = child.GetComponent<MapChipData> ().num % 100;
-					var now_num = map_chip_master.build_number + map_chip_master.getMapNumber (map_type) + tmp_num;
+					var type_num = child.GetComponent<MapChipData> ().num % 100;
+					var now_num = map_chip_master.build_number + map_chip_master.getMapNumber (map_type) + type_num;
 					child.GetComponent<MapChipData> ().num = now_num;
 					child.GetComponent<MapChipData> ().sprite = MapChipMasterData.build_chip [map_type] [now_num].sprite;
 					child.GetComponent<SpriteRenderer>().sprite = child.GetComponent<MapChipData> ().sprite;
@@ -806,8 +805,7 @@ public class MapManager : MonoBehaviour {
             }
         }
 
-        string json = JsonUtility.ToJson(data);
-        return json;
+        return JsonUtility.ToJson(data);
     }
 
     /// <summary>
@@ -902,7 +900,7 @@ public class MapManager : MonoBehaviour {
 
 		MapJsonData data = JsonUtility.FromJson<MapJsonData>(json);
 
-		GameObject MapParent = grid.gameObject;
+		GameObject tile_parent = grid.gameObject;
 
 		// changeMap is expected to set map_type for the stored type before the chip numbers below
 		// are rebuilt with it.
@@ -910,7 +908,7 @@ public class MapManager : MonoBehaviour {
 
 		for (int i = 0; i < data.m_i.Length; i++) {
 
-			var position = MapParent.transform.Find (data.m_t [i]).transform.position;
+			var position = tile_parent.transform.Find (data.m_t [i]).transform.position;
 			var num = map_chip_master.getMapNumber (map_type) + map_chip_master.map_number + data.m_i [i];
 
 			map_chip_data.sprite = MapChipMasterData.map_chip [map_type] [num].sprite;
@@ -928,7 +926,7 @@ public class MapManager : MonoBehaviour {
 
 		for (int i = 0; i < data.b_i.Length; i++) {
 
-			var position = MapParent.transform.Find (data.b_t [i]).transform.position;
+			var position = tile_parent.transform.Find (data.b_t [i]).transform.position;
 			var num = map_chip_master.getMapNumber (map_type) +map_chip_master.build_number + data.b_i [i];
 
 			map_chip_data.sprite = MapChipMasterData.build_chip [map_type] [num].sprite;
@@ -944,10 +942,10 @@ public class MapManager : MonoBehaviour {
 			// and owner are then applied before completeBuild.
 			selected_map_chip = null;
 			paintBuilding (Camera.main.WorldToScreenPoint(position));
-			var tmp = selected_map_chip.GetComponent<MapChipData> ();
-			tmp.max_hp = data.b_mh [i];
-			tmp.hp = data.b_h [i];
-			tmp.owner = data.o [i];
+			var building_data = selected_map_chip.GetComponent<MapChipData> ();
+			building_data.max_hp = data.b_mh [i];
+			building_data.hp = data.b_h [i];
+			building_data.owner = data.o [i];
 			selected_map_chip.GetComponent<SpriteRenderer> ().color = color_data.character_color[(int)data.o[i]];
 			completeBuild ();
 		}

@@ -23,17 +23,17 @@ public class MapNameWindowManager : MonoBehaviour {
     /// </summary>
     public void onButton () {
         var s = this.input.text;
-        var check_damy = false;
+        var has_ng_word = false;
         //NGワードは入力できない
-        foreach (string str in GameData.ng_words) {
-            var index = s.IndexOf (str, System.StringComparison.OrdinalIgnoreCase);
+        foreach (string ng_word in GameData.ng_words) {
+            var index = s.IndexOf (ng_word, System.StringComparison.OrdinalIgnoreCase);
             if (index >= 0) {
-                check_damy = true;
+                has_ng_word = true;
                 break;
             }
 
         }
-        if (!check_damy) {
+        if (!has_ng_word) {
             //一度jsonデータ内に再度名前を入れる
             if (json != string.Empty) {
                 map_manager.saveMapToSerever (s, json);
