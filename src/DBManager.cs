@@ -86,10 +86,6 @@ public class DBManager : MonoBehaviour
         counter.Add("count",adder);
 
 
-        AttributeValue name = new AttributeValue();
-        name.S = MapTable;
-        
-
         _client.UpdateItemAsync (
              TableCount,new Dictionary<string,AttributeValue>(){ 
                  { "name", new AttributeValue{S=MapTable}}
@@ -337,14 +333,14 @@ public class DBManager : MonoBehaviour
 
     void saveUser(long count){
         string createTime = getISOTime();
-       UserDB m = new UserDB {
+       UserDB user = new UserDB {
            ID = unique_id,
            user_name = "name",
            user_id = count.ToString(),
            createTime = createTime,
        };
 
-       _context.SaveAsync(m, delegate (AmazonDynamoDBResult res) {
+       _context.SaveAsync(user, delegate (AmazonDynamoDBResult res) {
            if (res.Exception == null) {
                 ES2.Save(unique_id,"DATAS?tag=unique_id");
                 UserData.unique_id = unique_id;
@@ -363,9 +359,7 @@ public class DBManager : MonoBehaviour
         _context.LoadAsync<UserDB>(unique_id, delegate(AmazonDynamoDBResult<UserDB> res) {
             if(res.Exception == null){
                  if (res.Result == null) {
-                    Guid guid = Guid.NewGuid();
-                    string tmp_id = guid.ToString();
-                    unique_id = getSha256(tmp_id,getUnixTime().ToString());
+                    unique_id = getSha256(Guid.NewGuid().ToString(),getUnixTime().ToString());
 
                     saveUserCount();
                 }else{
@@ -392,9 +386,7 @@ public class DBManager : MonoBehaviour
             unique_id = ES2.Load<string>("DATAS?tag=unique_id");
             loadUser();
         }else{
-            Guid guid = Guid.NewGuid();
-            string tmp_id = guid.ToString();
-            unique_id = getSha256(tmp_id,getUnixTime().ToString());
+            unique_id = getSha256(Guid.NewGuid().ToString(),getUnixTime().ToString());
             saveUserCount();
         }
     }

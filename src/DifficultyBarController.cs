@@ -11,20 +11,20 @@ public class DifficultyBarController : MonoBehaviour
 	{
 		// Easy maps to 0 and normal to 1; every other difficulty maps to 2. So diff_buttons needs
 		// three entries.
-		int num = 0;
+		int button_index = 0;
 		if (GameData.difficulty == GameManager.Difficulty.easy)
 		{
-			num = 0;
+			button_index = 0;
 		}
 		else if (GameData.difficulty == GameManager.Difficulty.normal)
 		{
-			num = 1;
+			button_index = 1;
 		}
 		else
 		{
-			num = 2;
+			button_index = 2;
 		}
-		button.transform.localPosition = diff_buttons[num].transform.localPosition;
+		button.transform.localPosition = diff_buttons[button_index].transform.localPosition;
 	}
 
 	public void changeButton(Vector2 pos)

@@ -231,7 +231,7 @@ public class EveryOneMapManager : MonoBehaviour {
     IEnumerator loadMaps(bool is_search = false) {
         bool is_mine = false;
         // Pages already held in memory. For example, 9 maps gives ceil(9/4) = 3.
-        loaded_page = (int)Mathf.CeilToInt(map_datas.Count / (float)max_map_num);
+        loaded_page = Mathf.CeilToInt(map_datas.Count / (float)max_map_num);
 
 
         string sort_type;
@@ -342,7 +342,7 @@ public class EveryOneMapManager : MonoBehaviour {
                 //これは回避策 ここで再度指定しないと正常に子供の位置が決まらない
                 buttons[parent_num][i].GetComponent<RectTransform>().localPosition = new Vector3(0f, 0f, 0f);
 
-                GameManager.MapType map_type = map_create_manager.createMap(map_datas[map_num+i].json, buttons[parent_num][i].transform.Find("MapData").gameObject);
+                map_create_manager.createMap(map_datas[map_num+i].json, buttons[parent_num][i].transform.Find("MapData").gameObject);
                 setButtonPos(parent_num, i);
                 buttons[parent_num][i].transform.Find("Text").GetComponent<Text>().text = map_datas[map_num + i].name;
                 buttons[parent_num][i].transform.Find("Good_Num").GetComponent<Text>().text = map_datas[map_num + i].good.ToString();
@@ -510,9 +510,9 @@ public class EveryOneMapManager : MonoBehaviour {
     private void OnDisable() {
         // Skipped on application quit, when the objects are being torn down anyway.
         if ( !is_app_end ) {
-            foreach ( KeyValuePair<int, Dictionary<int, GameObject>> a in buttons ) {
-                foreach ( KeyValuePair<int, GameObject> o in a.Value ) {
-                    Destroy(o.Value);
+            foreach ( KeyValuePair<int, Dictionary<int, GameObject>> parent_buttons in buttons ) {
+                foreach ( KeyValuePair<int, GameObject> slot_button in parent_buttons.Value ) {
+                    Destroy(slot_button.Value);
                 }
             }
             buttons.Clear();

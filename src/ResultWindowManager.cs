@@ -75,7 +75,6 @@ public class ResultWindowManager : MonoBehaviour  {
                 GameData.tmp_exp += 30;
             }
 
-            var old_exp = GameData.exp;
             GameData.exp += GameData.tmp_exp;
             //もしも経験値が最大値を超えていたら、コインを増やす
             if (GameData.exp >= exp_slider.maxValue) {

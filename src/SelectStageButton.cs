@@ -72,10 +72,10 @@ public class SelectStageButton : MonoBehaviour
   //ボタンを押したとき
   public void OnButton()
   {
-    string name = "Stage " + (stage_number+1).ToString();
+    string stage_name = "Stage " + (stage_number+1).ToString();
     stage_detail.gameObject.SetActive(true);
     // stage_number is used directly as the index into stage_data.
-    stage_detail.setMapLocal(StageMasterData.stage_data[stage_number], gameObject.transform.position, name, stage_number);
+    stage_detail.setMapLocal(StageMasterData.stage_data[stage_number], gameObject.transform.position, stage_name, stage_number);
     // Expects a CanvasGroupController two levels up.
     transform.parent.parent.GetComponent<CanvasGroupController>().disableCanvas();  //親の親に親canvasがいるので参照。やっつけ
   }

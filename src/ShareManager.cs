@@ -32,9 +32,7 @@ public class ShareManager : MonoBehaviour {
 
         // Writes the map image to the screenshot file that share reads.
         this.game_manager.createScreenshotTexture (GameData.share_json);
-        var text = string.Empty;
-
-        StartCoroutine (this.share (text));
+        StartCoroutine (this.share (string.Empty));
     }
 
     /// <summary>
@@ -43,9 +41,7 @@ public class ShareManager : MonoBehaviour {
     public void OnShareWithScreenShot () {
         // Capture finishes asynchronously, so share waits before reading the file.
         ScreenCapture.CaptureScreenshot ("screenshot.png");
-        var text = string.Empty;
-
-        StartCoroutine (this.share (text));
+        StartCoroutine (this.share (string.Empty));
     }
 
     IEnumerator share (string text) {
