@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Placement marker; blocking_count counts overlapping map chips whose type code is 1, and any such overlap
-/// marks the spot as blocked.
+/// Placement marker; blocking_count counts overlapping map chips whose type code is 1, and any
+/// such overlap marks the spot as blocked.
 /// </summary>
 public class TargetLineManager : MonoBehaviour
 {
@@ -24,8 +24,8 @@ public class TargetLineManager : MonoBehaviour
         is_collision = false;
         is_cave = false;
         is_warp = false;
-        // blocking_count restarts at zero on each enable, since trigger exits during disable may not arrive to
-        // balance earlier enters.
+        // blocking_count restarts at zero on each enable, since trigger exits during disable may not
+        // arrive to balance earlier enters.
         old_scale = this.transform.localScale;
     }
 
